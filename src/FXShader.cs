@@ -1,0 +1,244 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class FXShader : MonoBehaviour
+{
+	public FXShader()
+	{
+	}
+
+	/// <summary>
+	/// Rotates coordinates about the texture centre (0.5, 0.5) by anglesPerSecond times Time.time
+	/// degrees.
+	/// </summary>
+	public static Vector2[] tcRotate(Vector2[] texCoords, float anglesPerSecond)
+	{
+		Vector2[] result = new Vector2[UnityScript.Lang.Extensions.get_length((Array)texCoords)];
+		// pi / (180 / a) * time equals a * time in radians; for a = 90 at time 1 the angle is
+		// pi/2.
+		float cospi = Mathf.Cos(3.14159274f / (180f / anglesPerSecond) * Time.time);
+		float sinpi = Mathf.Sin(3.14159274f / (180f / anglesPerSecond) * Time.time);
+		for (int n = 0; n < UnityScript.Lang.Extensions.get_length((Array)result); n++)
+		{
+			Vector2 t = texCoords[n];
+			t.x -= 0.5f;
+			t.y -= 0.5f;
+			// The y result subtracts the cos term, so the output is mirrored as well as rotated.
+			result[n].x = t.x * cospi + t.y * sinpi + 0.5f;
+			result[n].y = t.x * sinpi - t.y * cospi + 0.5f;
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Offsets grow with Time.time without wrapping, so the texture must repeat to stay tiled.
+	/// </summary>
+	public static Vector2[] tcScroll(Vector2[] texCoords, float uScale, float vScale)
+	{
+		Vector2[] result = new Vector2[UnityScript.Lang.Extensions.get_length((Array)texCoords)];
+		for (int n = 0; n < UnityScript.Lang.Extensions.get_length((Array)result); n++)
+		{
+			Vector2 t = texCoords[n];
+			t.x += Time.time * uScale;
+			t.y += Time.time * vScale;
+			result[n].x = t.x;
+			result[n].y = t.y;
+		}
+		return result;
+	}
+
+	public static Vector2[] tcStretch(Vector2[] texCoords, WaveForm wave, float @base, float amplitude, float frequency, float phase)
+	{
+		Vector2[] result = new Vector2[UnityScript.Lang.Extensions.get_length((Array)texCoords)];
+		// Scales about the centre by the inverse wave value; a wave value of 0 makes the factor
+		// infinite.
+		float factor = 1 / Eval(wave, @base, amplitude, frequency, phase);
+		for (int n = 0; n < UnityScript.Lang.Extensions.get_length((Array)result); n++)
+		{
+			Vector2 t = texCoords[n];
+			t.x = (t.x - 0.5f) * factor + 0.5f;
+			t.y = (t.y - 0.5f) * factor + 0.5f;
+			Vector2 res = (result[n] = t);
+		}
+		return result;
+	}
+
+	public static Vector2[] tcTurbulence(Vector2[] texCoords, float amplitude, float frequency, float phase)
+	{
+		Vector2[] result = new Vector2[UnityScript.Lang.Extensions.get_length((Array)texCoords)];
+		// One phase value is shared by all coordinates; only each coordinate's own value varies
+		// the offset.
+		float s = (phase + Time.time) * frequency;
+		float k = amplitude;
+		for (int n = 0; n < UnityScript.Lang.Extensions.get_length((Array)result); n++)
+		{
+			Vector2 t = texCoords[n];
+			t.x += Mathf.Sin((t.x * k + s) * 3.14159274f) * k;
+			t.y += Mathf.Sin((t.y * k + s) * 3.14159274f) * k;
+			Vector2 res = (result[n] = t);
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Pushes each vertex along its normal; normals must be at least as long as verts.
+	/// </summary>
+	public static Vector3[] vertWave(Vector3[] verts, Vector3[] normals, WaveForm wave, float @base, float amplitude, float frequency, float phase, float waveSize)
+	{
+		Vector3[] result = new Vector3[UnityScript.Lang.Extensions.get_length((Array)verts)];
+		float curr = default(float);
+		float factor = default(float);
+		Vector3 n = default(Vector3);
+		Vector3 v = default(Vector3);
+		for (int m = 0; m < UnityScript.Lang.Extensions.get_length((Array)result); m++)
+		{
+			n = normals[m];
+			v = verts[m];
+			// Summing the coordinates gives every vertex its own phase, so the wave travels across
+			// the mesh.
+			curr = (v.x + v.y + v.z) * waveSize;
+			factor = Eval(wave, @base, amplitude, frequency, phase + curr);
+			result[m].x = v.x + factor * n.x;
+			result[m].y = v.y + factor * n.y;
+			result[m].z = v.z + factor * n.z;
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Single-vertex form of vertWave with the same formula, for matching a point to the deformed
+	/// mesh.
+	/// </summary>
+	public static Vector3 PointOnWave(Vector3 vert, Vector3 normal, WaveForm wave, float @base, float amplitude, float frequency, float phase, float waveSize)
+	{
+		Vector3 result = default(Vector3);
+		float factor = default(float);
+		Vector3 n = default(Vector3);
+		Vector3 v = default(Vector3);
+		n = normal;
+		v = vert;
+		factor = (v.x + v.y + v.z) * waveSize;
+		factor = Eval(wave, @base, amplitude, frequency, phase + factor);
+		result.x = v.x + factor * n.x;
+		result.y = v.y + factor * n.y;
+		result.z = v.z + factor * n.z;
+		return result;
+	}
+
+	public static Color[] rgbGen(Color[] clrs, WaveForm wave, float @base, float amplitude, float frequency, float phase)
+	{
+		Color[] result = new Color[UnityScript.Lang.Extensions.get_length((Array)clrs)];
+		float factor = default(float);
+		print(UnityScript.Lang.Extensions.get_length((Array)clrs));
+		for (int n = 0; n < UnityScript.Lang.Extensions.get_length((Array)result); n++)
+		{
+			// The wave does not depend on n, so every colour gets the same grey and alpha.
+			factor = Eval(wave, @base, amplitude, frequency, phase);
+			print(factor);
+			result[n].r = factor;
+			result[n].g = factor;
+			result[n].b = factor;
+			result[n].a = factor;
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Returns base + amplitude * wave(t), where t is the fractional part of (time + phase) *
+	/// frequency.
+	/// </summary>
+	public static float Eval(WaveForm wave, float @base, float amplitude, float frequency, float phase)
+	{
+		float t = (Time.time + phase) * frequency;
+		float v = 0f;
+		// After this t lies in [0, 1); for a scaled time of 2.3, t is 0.3.
+		t -= Mathf.Floor(t);
+		WaveForm waveForm = wave;
+		if (waveForm == WaveForm.sinus)
+		{
+			v = Mathf.Sin(t * 2 * 3.14159274f);
+		}
+		else if (waveForm == WaveForm.triangle)
+		{
+			if (t < 0.5f)
+			{
+				// Rises from -1 at t=0 to 1 at t=0.5, then falls back to -1 at t=1.
+				v = 4f * t - 1f;
+			}
+			else
+			{
+				v = 4f * -1 * t + 3f;
+			}
+		}
+		else if (waveForm == WaveForm.square)
+		{
+			if (t < 0.5f)
+			{
+				v = 1f;
+			}
+			else
+			{
+				v = 1f * -1;
+			}
+		}
+		else if (waveForm == WaveForm.sawtooth)
+		{
+			// Sawtooth ranges 0 to 1, unlike sine, triangle and square, which range -1 to 1.
+			v = t;
+		}
+		else if (waveForm == WaveForm.inverseSawtooth)
+		{
+			v = 1f - t;
+		}
+		else if (waveForm == WaveForm.noise)
+		{
+			// Noise is new each call and ignores t, so frequency and phase have no effect.
+			v = 1 - UnityEngine.Random.value * 2;
+		}
+		else
+		{
+			// Unknown wave forms give a constant 1, so the result is amplitude + base.
+			v = 1f;
+		}
+		return v * amplitude + @base;
+	}
+
+	/// <summary>
+	/// Sets alpha on this renderer's material and on all descendants; colour channels are kept.
+	/// </summary>
+	public static void SetMaterialAlpha(Transform transf, float alpha)
+	{
+		Material m = null;
+		MeshRenderer rend = null;
+		rend = (MeshRenderer)transf.GetComponent(typeof(MeshRenderer));
+		if ((bool)(UnityEngine.Object)rend)
+		{
+			// Renderer.material gives this renderer its own material, so shared materials are left
+			// unchanged.
+			m = rend.material;
+			if (m != null)
+			{
+				float r = alpha;
+				Color l = m.color;
+				float r2 = default(float);
+				l.a = r2 = r;
+				Color t = default(Color);
+				m.color = t = l;
+			}
+		}
+		System.Collections.IEnumerator enumerator = UnityScript.Lang.UnityRuntimeServices.GetEnumerator(transf);
+		while (enumerator.MoveNext())
+		{
+			Transform child = (Transform)((Transform)enumerator.Current);
+			{
+				SetMaterialAlpha(child, alpha);
+				UnityScript.Lang.UnityRuntimeServices.Update(enumerator, (object)child);
+			}
+		}
+	}
+
+	public virtual void Main()
+	{
+	}
+}

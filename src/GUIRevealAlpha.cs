@@ -1,0 +1,10 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class GUIRevealAlpha : MonoBehaviour
+{
+	public void Update()
+	{
+	}
+}
