@@ -255,7 +255,7 @@ public class FootballBehaviour : MonoBehaviour
 
 
     //statischer Kicker, bei dem Kraft und Richtung uebergeben wird
-    void ServerKickBall(Vector3 shootDir, float shootForce){
+    public void ServerKickBall(Vector3 shootDir, float shootForce){
     
 
     	StartCoroutine(KickBall(shootDir,shootForce,new NetworkMessageInfo()));
@@ -335,7 +335,7 @@ public class FootballBehaviour : MonoBehaviour
     	}
     }
     
-    IEnumerator BotKickBall(Vector3 shootDir, float shootForce, Transform botTransform, bool teamA){
+    public IEnumerator BotKickBall(Vector3 shootDir, float shootForce, Transform botTransform, bool teamA){
 
     	if(Global.football && Network.isServer){
     	

@@ -330,7 +330,7 @@ public class InGameMenu : MonoBehaviour
 		} // -- ingame menu
 	}
 
-	public void GUIIngameMenu()
+	public void GUIIngameMenu(int id)
 	{
         eTeamID newTeamID = new eTeamID();
         
@@ -397,7 +397,7 @@ public class InGameMenu : MonoBehaviour
 		GUI.DragWindow( new Rect(0,0,1000,1000) );
 	}
 
-	public void GUIIngameStats()
+	public void GUIIngameStats(int id)
 	{
 		float valueWidth = windowIngame.width * 0.16f;
 		int statsWidth = 50;
@@ -542,7 +542,7 @@ public class InGameMenu : MonoBehaviour
 		GUILayout.EndHorizontal();
 	}
 	
-	public void GUIIngameHelp()
+	public void GUIIngameHelp(int id)
 	{
 		GUILayout.Space( 24 );
 
