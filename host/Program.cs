@@ -29,7 +29,8 @@ public static class Program
 		Engine.Start("loader");
 		Engine.Run(() =>
 		{
-			while (Time.time >= Commands.waitUntil && lines.TryDequeue(out string line))
+			// One command a frame, so that each sees what the one before it did.
+			if (Time.time >= Commands.waitUntil && lines.TryDequeue(out string line))
 				Commands.Run(line);
 		});
 	}

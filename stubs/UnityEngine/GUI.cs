@@ -94,7 +94,12 @@ namespace UnityEngine
 			return true;
 		}
 
-		public static void Label(Rect position, string text, GUIStyle style) => Draw(text.TrimEnd('\n'));
+		/// <summary>A text drawn again right over itself, as a drop shadow is, shows once.</summary>
+		public static void Label(Rect position, string text, GUIStyle style)
+		{
+			if (drawing.LastOrDefault() != text.TrimEnd('\n'))
+				Draw(text.TrimEnd('\n'));
+		}
 
 		public static string TextField(Rect position, string text, int maxLength) => GUILayout.TextField(text, maxLength);
 
