@@ -48,7 +48,12 @@ public static class Commands
 		float Number(int i) => float.Parse(words[i], CultureInfo.InvariantCulture);
 		switch (words[0])
 		{
-			case "click": GUI.click = rest; break;
+			case "click":
+				// "CAPTION#2" is the second button with that caption.
+				string[] caption = rest.Split('#');
+				GUI.click = caption[0];
+				GUI.clickNumber = caption.Length > 1 ? int.Parse(caption[1]) : 1;
+				break;
 			case "type": GUI.set[(int)Number(1)] = string.Join(" ", words.Skip(2)); break;
 			case "toggle": GUI.set[(int)Number(1)] = !GUI.screen.Any(l => l.Contains("{" + words[1] + "} [x]")); break;
 			case "slide": GUI.set[(int)Number(1)] = Number(2); break;
@@ -64,7 +69,7 @@ public static class Commands
 			case "objects": System.Console.WriteLine(ObjectsText()); break;
 			case "quit": Application.Quit(); break;
 			case "": break;
-			default: System.Console.WriteLine("commands: click CAPTION, type N TEXT, toggle N, slide N VALUE, press NAME, hold NAME [VALUE], release NAME, mouse DX DY, wait SECONDS, screen, objects, quit"); break;
+			default: System.Console.WriteLine("commands: click CAPTION[#N], type N TEXT, toggle N, slide N VALUE, press NAME, hold NAME [VALUE], release NAME, mouse DX DY, wait SECONDS, screen, objects, quit"); break;
 		}
 	}
 

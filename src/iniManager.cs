@@ -19,7 +19,6 @@ public class iniManager : MonoBehaviour
 		Global.chatLineTimeout = INI.ReadValue("Global", "chatLineTimeout", Global.chatLineTimeout);
 		Global.language = INI.ReadValue("Global", "language", Global.language);		
 		Global.aimhelp = INI.ReadValue("Global", "aimassistance", Global.aimhelp);
-		// The master server address is read here but never written by SaveIni.
 		Global.masterServerIp = INI.ReadValue("Global", "masterServerIp", Global.masterServerIp);
 		Global.masterServerPort = INI.ReadValue("Global", "masterServerPort", Global.masterServerPort);
 		
@@ -66,6 +65,8 @@ public class iniManager : MonoBehaviour
 		INI.WriteValue("Global", "chatLineTimeout", Global.chatLineTimeout);
 		INI.WriteValue("Global", "language", Global.language);
 		INI.WriteValue("Global", "aimassistance", Global.aimhelp);
+		INI.WriteValue("Global", "masterServerIp", Global.masterServerIp);
+		INI.WriteValue("Global", "masterServerPort", Global.masterServerPort);
 		
 		INI.WriteValue("Server", "sendRate", (int)Network.sendRate);
 		INI.WriteValue("Server", "maxPlayers", Global.maxPlayers);

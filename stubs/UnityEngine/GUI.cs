@@ -39,6 +39,8 @@ namespace UnityEngine
 		static string row;
 		static int controls;
 		internal static string click;
+		/// <summary>Which of the buttons with the clicked caption, counted from 1 in drawing order.</summary>
+		internal static int clickNumber = 1;
 		internal static readonly Dictionary<int, object> set = new Dictionary<int, object>();
 
 		internal static void Begin()
@@ -88,7 +90,7 @@ namespace UnityEngine
 		internal static bool Pressed(string text)
 		{
 			Draw("[" + text + "]");
-			if (click != text)
+			if (click != text || --clickNumber > 0)
 				return false;
 			click = null;
 			return true;
