@@ -1,6 +1,9 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -14,15 +17,20 @@ public static class Play
 {
 	public const float Frame = 0.02f;
 
+	/// <summary>The game's statics as they start; lists and tables start empty again.</summary>
+	static readonly List<(FieldInfo field, object value)> pristine = typeof(Global).Assembly.GetTypes()
+		.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+		.Where(f => !f.IsLiteral && !f.IsInitOnly).Select(f => (f, f.GetValue(null))).ToList();
+
 	/// <summary>A fresh engine and fresh game statics, the levels registered, and a new data folder.</summary>
-	public static string Fresh(bool startLoader = true)
+	public static string Fresh(bool startLoader = true, string data = null)
 	{
 		Engine.Reset();
-		foreach (Type t in typeof(Global).Assembly.GetTypes().Where(t => t.TypeInitializer != null))
-			t.TypeInitializer.Invoke(null, null);
+		foreach (var (field, value) in pristine)
+			field.SetValue(null, value is UnityScript.Lang.Array || value is ICollection && !(value is Array) ? Activator.CreateInstance(value.GetType()) : value);
 		UnityEngine.Network.sendRate = 15;
 		MasterServer.dedicatedServer = false;
-		string data = Path.Combine(Path.GetTempPath(), "blobfoot-" + Guid.NewGuid().ToString("N"));
+		data = data ?? Path.Combine(Path.GetTempPath(), "blobfoot-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(data);
 		Application.dataPath = data;
 		Levels.Register();
@@ -50,6 +58,11 @@ public static class Play
 	}
 
 	public static string Screen => Commands.ScreenText();
+
+	/// <summary>Enter, the text, Enter: a chat line or a command.</summary>
+	public static void Chat(string text) => Do("press Return", "type 0 " + text, "press Return");
+
+	public static Transform Me => Global.myPlayer.transform;
 
 	/// <summary>A singleplayer match with these team sizes, the menu closed by joining a team or not.</summary>
 	public static void Singleplayer(int green, int yellow, string join = null)

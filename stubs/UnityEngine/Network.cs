@@ -225,7 +225,6 @@ namespace UnityEngine
 			nextPlayer = 1;
 			player = new NetworkPlayer(0);
 			peerType = NetworkPeerType.Server;
-			Engine.Broadcast("OnServerInitialized");
 			return NetworkConnectionError.NoError;
 		}
 
@@ -468,7 +467,6 @@ namespace UnityEngine
 				case Kind.Welcome:
 					player = new NetworkPlayer(r.ReadInt32());
 					peerType = NetworkPeerType.Client;
-					Engine.Broadcast("OnConnectedToServer");
 					break;
 				case Kind.Refuse:
 					NetworkConnectionError error = (NetworkConnectionError)r.ReadInt32();
