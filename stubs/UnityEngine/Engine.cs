@@ -31,7 +31,7 @@ namespace UnityEngine
 		static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 		static bool assetMode, loading;
 		static string levelToLoad;
-		internal static int levelIndex, sceneViews;
+		internal static int levelIndex, sceneViews, frames;
 		internal static bool quitRequested, quit;
 
 		class Routine
@@ -39,6 +39,7 @@ namespace UnityEngine
 			public MonoBehaviour owner;
 			public IEnumerator body;
 			public object wait;
+			public int frame;
 		}
 
 		internal static void AddLevel(string name, Action build)
@@ -116,6 +117,7 @@ namespace UnityEngine
 		/// <summary>One frame of the player, in the engine's order.</summary>
 		internal static void Step(float deltaTime)
 		{
+			frames++;
 			Time.deltaTime = deltaTime;
 			Time.time += deltaTime;
 			Debug.lines.Clear();
@@ -134,7 +136,8 @@ namespace UnityEngine
 				if (Object.Alive(inv.script))
 					Call(inv.script, inv.method);
 			}
-			foreach (Routine r in routines.ToList())
+			// A coroutine started in this frame goes on in the next one.
+			foreach (Routine r in routines.Where(r => r.frame < frames).ToList())
 				Resume(r);
 			Each("LateUpdate");
 			Network.Tick();
@@ -248,7 +251,7 @@ namespace UnityEngine
 
 		internal static void StartCoroutine(MonoBehaviour owner, IEnumerator body)
 		{
-			Routine r = new Routine { owner = owner, body = body };
+			Routine r = new Routine { owner = owner, body = body, frame = frames };
 			routines.Add(r);
 			Resume(r);
 		}
