@@ -50,7 +50,7 @@ public class GameJobsTests
 		Assert.Equal(60, Global.gameDuration);
 		while (Statistic.goalsA + Statistic.goalsB == 0 && Global.timeElapsed < 60)
 			Play.Frames(1);
-		Assert.Equal(-1000, Global.football.position.y);
+		Assert.True(Global.football.position.y < -999);
 		Play.Seconds(2.2f);
 		Assert.True(Global.football.position.y > -1, "kickoff puts the ball back");
 		while (!Global.gameOverFlag)
@@ -170,9 +170,8 @@ public class GameJobsTests
 		Assert.NotNull(Play.Me.Find("Confetti(Clone)"));
 		Assert.NotNull(GameObject.Find("/sound_goal"));
 		Assert.Equal(0.2f, crowd.volume, 2);
-		Play.Seconds(1);
-		int flashes = Object.FindObjectsOfType(typeof(TimedObjectDestructor)).Length;
-		Assert.InRange(flashes, 1, 5);
+		Play.Seconds(1.8f);
+		Assert.InRange(Object.FindObjectsOfType(typeof(TimedObjectDestructor)).Length, 2, 8);
 		Play.Seconds(10);
 		Assert.Null(Play.Me.Find("Confetti(Clone)"));
 		Assert.Null(GameObject.Find("/sound_goal"));

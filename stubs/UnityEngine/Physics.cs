@@ -184,7 +184,8 @@ namespace UnityEngine
 				Vector3 p = t.position + body.velocity * dt;
 				Collider own = body.collider;
 				float bottom = own is SphereCollider s ? s.radius : 0;
-				if (p.y < bottom)
+				// Only what comes from above lands on the ground; what is below it keeps falling.
+				if (p.y < bottom && t.position.y >= bottom - 0.01f)
 				{
 					p.y = bottom;
 					if (body.velocity.y < 0)
