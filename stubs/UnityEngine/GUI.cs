@@ -96,11 +96,12 @@ namespace UnityEngine
 			return true;
 		}
 
-		/// <summary>A text drawn again right over itself, as a drop shadow is, shows once.</summary>
+		/// <summary>A text drawn again right over itself, as a drop shadow is, shows once; an empty one not at all.</summary>
 		public static void Label(Rect position, string text, GUIStyle style)
 		{
-			if (drawing.LastOrDefault() != text.TrimEnd('\n'))
-				Draw(text.TrimEnd('\n'));
+			text = text.TrimEnd('\n');
+			if (text.Length > 0 && drawing.LastOrDefault() != text)
+				Draw(text);
 		}
 
 		public static string TextField(Rect position, string text, int maxLength) => GUILayout.TextField(text, maxLength);
