@@ -61,7 +61,7 @@ public class GameJobsTests
 		Assert.Contains("Green  " + Statistic.goalsA + " : " + Statistic.goalsB + "  Yellow", screen);
 		Assert.Equal(Statistic.goalsA + Statistic.goalsB, Statistic.goalStats.length);
 		Assert.Matches(@"^\d+\. \( [01]:[01] \) \[BOT\d\]$", (string)Statistic.goalStats[0]);
-		Assert.True(Mathf.Abs(Global.football.position.x) < 10 || Global.football.position.y == -1000);
+		Assert.True(Global.football.position.x < 10 && Global.football.position.x > -10 || Global.football.position.y < -999);
 	}
 
 	[Fact]

@@ -23,7 +23,7 @@ public class ReusableScriptsTests
 	static GameObject[] Named(string name) => Object.FindObjectsOfType(typeof(GameObject)).Cast<GameObject>().Where(g => g.name == name).ToArray();
 
 	static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.001f) =>
-		Assert.True(Vector3.Distance(expected, actual) < tolerance, "expected " + expected + " but was " + actual);
+		Assert.True((expected - actual).magnitude < tolerance, "expected " + expected + " but was " + actual);
 
 	static void Near(Vector2 expected, Vector2 actual) => Near(new Vector3(expected.x, expected.y, 0), new Vector3(actual.x, actual.y, 0));
 
@@ -99,7 +99,7 @@ public class ReusableScriptsTests
 		Vector2[] stretched = FXShader.tcStretch(new[] { new Vector2(1, 1), new Vector2(0, 0.5f) }, WaveForm.square, 1, 1, 1, 0.25f);
 		Near(new Vector2(0.75f, 0.75f), stretched[0]);
 		Near(new Vector2(0.25f, 0.5f), stretched[1]);
-		Near(new Vector2(0.5f + 0.5f * Mathf.Sin(2.25f * Mathf.PI), 1.5f), FXShader.tcTurbulence(new[] { new Vector2(0.5f, 1) }, 0.5f, 1, 0)[0]);
+		Near(new Vector2(0.5f + 0.5f * Mathf.Sin(2.25f * (float)System.Math.PI), 1.5f), FXShader.tcTurbulence(new[] { new Vector2(0.5f, 1) }, 0.5f, 1, 0)[0]);
 	}
 
 	[Fact]
@@ -133,7 +133,7 @@ public class ReusableScriptsTests
 
 		Color[] colours = FXShader.rgbGen(new Color[2], WaveForm.sawtooth, 0.2f, 0.4f, 1, 0.25f);
 		Assert.Equal(2, colours.Length);
-		Assert.All(colours, c => Assert.True(Mathf.Abs(c.r - 0.3f) < 1e-4f && c.r == c.g && c.g == c.b && c.b == c.a));
+		Assert.All(colours, c => Assert.True(System.Math.Abs(c.r - 0.3f) < 1e-4f && c.r == c.g && c.g == c.b && c.b == c.a));
 	}
 
 	[Fact]
@@ -240,7 +240,7 @@ public class ReusableScriptsTests
 				Assert.Equal(18f, yaw, 2);
 			last = yaw;
 		}
-		Near(Vector3.right, look.transform.forward, 0.02f);
+		Near(new Vector3(1, 0, 0), look.transform.forward, 0.02f);
 	}
 
 	[Fact]

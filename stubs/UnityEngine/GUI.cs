@@ -9,7 +9,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum KeyCode { None = 0, Return = 13, F1 = 282 }
+	public enum KeyCode { Return = 13, F1 = 282 }
 
 	public class GUISkin : Object { }
 

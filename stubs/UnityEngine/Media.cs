@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
+	public enum WrapMode { Once = 1, Loop = 2 }
 
 	public class AudioClip : Object
 	{
@@ -57,7 +57,7 @@ namespace UnityEngine
 
 	public class AnimationState
 	{
-		public string name;
+		internal string name;
 		public AnimationClip clip;
 		public float speed = 1;
 		public WrapMode wrapMode = WrapMode.Once;
@@ -82,7 +82,7 @@ namespace UnityEngine
 		/// <summary>A Once clip has run out after its length divided by its speed.</summary>
 		public bool isPlaying => current != null && (current.wrapMode == WrapMode.Loop || (Time.time - startedAt) * current.speed < current.clip.length);
 
-		public bool IsPlaying(string name) => isPlaying && current.name == name;
+		bool IsPlaying(string name) => isPlaying && current.name == name;
 
 		/// <summary>There is no blending here: the clip starts at once unless it is already playing.</summary>
 		public void CrossFade(string name, float fadeLength)
@@ -92,8 +92,6 @@ namespace UnityEngine
 			current = this[name];
 			startedAt = Time.time;
 		}
-
-		public void CrossFade(string name) => CrossFade(name, 0.3f);
 
 		public void Stop() => current = null;
 	}
@@ -156,12 +154,10 @@ namespace UnityEngine
 
 	public class GUITexture : Behaviour
 	{
-		public Texture texture;
 		public Rect pixelInset;
 
 		internal override void CopyFrom(Component source, Func<object, object> remap)
 		{
-			texture = ((GUITexture)source).texture;
 			pixelInset = ((GUITexture)source).pixelInset;
 		}
 	}

@@ -14,7 +14,7 @@ using System.Threading;
 
 namespace UnityEngine
 {
-	public enum RPCMode { Server = 0, Others = 1, All = 2, OthersBuffered = 5, AllBuffered = 6 }
+	public enum RPCMode { Server = 0, Others = 1, All = 2, AllBuffered = 6 }
 
 	public enum NetworkPeerType { Disconnected = 0, Server = 1, Client = 2, Connecting = 3 }
 
@@ -66,7 +66,6 @@ namespace UnityEngine
 		}
 
 		public bool isWriting => writer != null;
-		public bool isReading => reader != null;
 		internal byte[] data => ((MemoryStream)writer.BaseStream).ToArray();
 
 		public void Serialize(ref int value) { if (isWriting) writer.Write(value); else value = reader.ReadInt32(); }
@@ -381,9 +380,9 @@ namespace UnityEngine
 		{
 			if (target > 0 && clients.TryGetValue(target, out Peer p))
 				p.Send(frame);
-			else if (mode == (int)RPCMode.All || mode == (int)RPCMode.AllBuffered || mode == (int)RPCMode.Others || mode == (int)RPCMode.OthersBuffered)
+			else if (mode == (int)RPCMode.All || mode == (int)RPCMode.AllBuffered || mode == (int)RPCMode.Others)
 				ToClients(frame, sender);
-			if (mode == (int)RPCMode.AllBuffered || mode == (int)RPCMode.OthersBuffered)
+			if (mode == (int)RPCMode.AllBuffered)
 				buffer.Add((frame, sender, group));
 		}
 

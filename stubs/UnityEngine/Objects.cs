@@ -240,7 +240,7 @@ namespace UnityEngine
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 forward => rotation * Vector3.forward;
 		public Vector3 up => rotation * Vector3.up;
-		public Transform root => parentTransform == null ? this : parentTransform.root;
+		internal Transform root => parentTransform == null ? this : parentTransform.root;
 
 		/// <summary>Setting the parent keeps the world position and rotation.</summary>
 		public Transform parent

@@ -9,7 +9,7 @@ using System.Linq;
 namespace UnityEngine
 {
 	[Flags]
-	public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4, CollidedBelow = 4 }
+	public enum CollisionFlags { None = 0, CollidedBelow = 4 }
 
 	public class Collider : Component
 	{
@@ -117,9 +117,9 @@ namespace UnityEngine
 	{
 		public Vector3 velocity;
 		public Vector3 angularVelocity;
-		public float mass = 1;
+		internal float mass = 1;
 		public float drag;
-		public bool useGravity = true;
+		internal bool useGravity = true;
 		/// <summary>Share of the fall speed kept when bouncing on the ground.</summary>
 		internal float bounce = 0.5f;
 
