@@ -12,7 +12,7 @@ namespace UnityEngine
 {
 	public sealed class HostData
 	{
-		public string gameType, gameName, comment;
+		public string gameName;
 		public int connectedPlayers, playerLimit, port;
 		public string[] ip;
 		public bool useNat, passwordProtected;
@@ -97,7 +97,7 @@ namespace UnityEngine
 						string[] f = line.Split('\t');
 						list.Add(new HostData
 						{
-							gameType = gameTypeName, gameName = f[1], comment = f[2], ip = new[] { f[3] }, port = int.Parse(f[4]),
+							gameName = f[1], ip = new[] { f[3] }, port = int.Parse(f[4]),
 							connectedPlayers = int.Parse(f[5]), playerLimit = int.Parse(f[6]), passwordProtected = f[7] == "1", useNat = f[8] == "1"
 						});
 					}
