@@ -495,8 +495,8 @@ namespace UnityEngine
 				case Kind.Spawn:
 					string prefab = r.ReadString();
 					int spawnId = r.ReadInt32(), owner = r.ReadInt32();
-					Vector3 pos = ReadVector(r);
-					Quaternion rot = ReadQuaternion(r);
+					Vector3 pos = (Vector3)Read(r);
+					Quaternion rot = (Quaternion)Read(r);
 					int group = r.ReadInt32();
 					double when = r.ReadDouble();
 					if (isServer)
@@ -594,9 +594,6 @@ namespace UnityEngine
 				default: return new NetworkPlayer(r.ReadInt32());
 			}
 		}
-
-		static Vector3 ReadVector(BinaryReader r) => (Vector3)Read(r);
-		static Quaternion ReadQuaternion(BinaryReader r) => (Quaternion)Read(r);
 
 		internal static void Reset()
 		{
