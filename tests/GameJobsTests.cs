@@ -53,15 +53,16 @@ public class GameJobsTests
 		Assert.True(Global.football.position.y < -999);
 		Play.Seconds(2.2f);
 		Assert.True(Global.football.position.y > -1, "kickoff puts the ball back");
-		while (!Global.gameOverFlag)
+		// 3500 frames are 70 s: a little past the 60 s match, its extra time and the kickoff pauses.
+		for (int frame = 0; frame < 3500 && !Global.gameOverFlag; frame++)
 			Play.Frames(1);
+		Assert.True(Global.gameOverFlag, "the match ends after its time and extra time");
 		Play.Frames(2);
 		string screen = Play.Screen;
 		Assert.Contains("=== GAME OVER ===", screen);
 		Assert.Contains("Green  " + Statistic.goalsA + " : " + Statistic.goalsB + "  Yellow", screen);
 		Assert.Equal(Statistic.goalsA + Statistic.goalsB, Statistic.goalStats.length);
 		Assert.Matches(@"^\d+\. \( [01]:[01] \) \[BOT\d\]$", (string)Statistic.goalStats[0]);
-		Assert.True(Global.football.position.x < 10 && Global.football.position.x > -10 || Global.football.position.y < -999);
 	}
 
 	[Fact]

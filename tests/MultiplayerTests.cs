@@ -19,7 +19,7 @@ sealed class GameProcess : IDisposable
 
 	public GameProcess(string name, int port, int masterPort, string global = "", string server = "")
 	{
-		data = Path.Combine(Path.GetTempPath(), "blobfoot-" + Guid.NewGuid().ToString("N"));
+		data = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(data);
 		File.WriteAllText(Path.Combine(data, "config.ini"), "[Global]\nmasterServerIp=127.0.0.1\nmasterServerPort=" + masterPort
 			+ "\nplayerName=" + name + "\n" + global + "\n[Server]\nport=" + port + "\n" + server + "\n");

@@ -30,7 +30,7 @@ public static class Play
 			field.SetValue(null, value is UnityScript.Lang.Array || value is ICollection && !(value is Array) ? Activator.CreateInstance(value.GetType()) : value);
 		UnityEngine.Network.sendRate = 15;
 		MasterServer.dedicatedServer = false;
-		data = data ?? Path.Combine(Path.GetTempPath(), "blobfoot-" + Guid.NewGuid().ToString("N"));
+		data = data ?? Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(data);
 		Application.dataPath = data;
 		Levels.Register();
