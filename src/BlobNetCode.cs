@@ -272,7 +272,7 @@ public class BlobNetCode : MonoBehaviour
         }
         Vector3 curPos = transform.position;
         if (colliderAsChild)
-            colliderAsChild.position = bufferedState[0].pos + lastVelocity * (float)(Network.time - lastNetUpdateTime);
+            colliderAsChild.position = bufferedState[0].pos + lastVelocity * Mathf.Min((float)(Network.time - lastNetUpdateTime), maxExpolDur);
         // do jump sounds
         if (!jumpFlag && curPos.y > 0.5f)
         {
@@ -327,7 +327,7 @@ public class BlobNetCode : MonoBehaviour
                         float curSpeed = runDistance / runTime;
                         if (curSpeed > maxAvgSpeed)
                             Debug.Log("### HIGH AVG. SPEED ### playername: " + transform.name + " - avgspeed: " + curSpeed);
-                        nextSpeedHackCeckTime = Time.time + speedHackCheckIntervall;
+                        nextSpeedHackCeckTime = runTime + speedHackCheckIntervall;
                     }
                 }
                 lastFramePos = curPos;

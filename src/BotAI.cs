@@ -234,7 +234,7 @@ public class BotAI : MonoBehaviour {
 		}
 
 		//Player dribbles bc. of inactivity
-		bool playerShouldDribble = (Global.football.position - transform.position).sqrMagnitude < 200f*200f;
+		bool playerShouldDribble = Global.football!=null && (Global.football.position - transform.position).sqrMagnitude < 200f*200f;
 		
 		//Bots stop moving when game is paused: ingame menu or ingame chat active
 		if(Global.showIngameMenu==false && Global.inGameChatActive==false && playerShouldDribble) {
@@ -289,9 +289,9 @@ public class BotAI : MonoBehaviour {
 			if(footballScript) {
 				footballScript.StartCoroutine (footballScript.BotKickBall(kickDir.normalized, curForce, transform, isTeamA));
 			}
-			int shootInterv = (int)shootIntervall;
+			float shootInterv = shootIntervall;
 			if(iAmNearestToBall && playerNearBall!=null)
-				shootInterv = (int)(shootInterv*sprintMultiplier);
+				shootInterv = shootInterv*sprintMultiplier;
 			nextShootTime = Time.time+shootInterv;
 			// Dribbling stays blocked for one more interval after the next allowed shot.
 			nextDribbleTime = nextShootTime+shootIntervall;

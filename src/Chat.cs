@@ -309,9 +309,8 @@ public class Chat : MonoBehaviour
 
 		case "volume":
 
-			if(commandValue.Length > 0)
+			if(commandValue.Length > 0 && int.TryParse(commandValue, out int tmpVol))
 			{
-				int tmpVol = int.Parse(commandValue);
 				SoundManager.SetGlobalVolume(tmpVol);
 				AddChatEntry(LNG.Get("CONSOLE_VOLUME1")+Global.volume);
 			}
@@ -359,9 +358,8 @@ public class Chat : MonoBehaviour
 			break;
 
 		case "tuneInpol":
-			if(commandValue.Length > 0)
+			if(commandValue.Length > 0 && int.TryParse(commandValue, out int tmpInpol))
 			{
-				int tmpInpol = int.Parse(commandValue);
 				Global.tuneInpol = Mathf.Clamp(tmpInpol, 0, 20);
 
 				AddChatEntry(LNG.Get("CONSOLE_TUNEINPOL1")+Global.tuneInpol);
@@ -394,14 +392,16 @@ public class Chat : MonoBehaviour
 	[RPC]
 	//this is how you attempt to log in on a server
 	//everything prefaced with RPC is a function available to be called by another player in a network message
-	public void AdminLogin(string pw, NetworkPlayer wannabeAdmin)
+	public void AdminLogin(string pw, NetworkPlayer claimed, NetworkMessageInfo info)
 	{
+		//The request counts for the player who sent it, whoever it names
+		NetworkPlayer wannabeAdmin = info.sender;
 
 		//Declare a string so we can set it based on what happens here
 		string replyMsg = "";
 
 		//if the admin pw is correct, this is my processing
-		if(pw == Global.adminPassword)
+		if(pw.ToLower() == Global.adminPassword.ToLower())
 		{
 			//Set the player with that netplayer to be an admin, it'll be resent to all clients for their use
 			cPlayer tmpPlayer = null;
@@ -430,8 +430,9 @@ public class Chat : MonoBehaviour
 	}
 
 	[RPC]
-	public void Restart(NetworkPlayer wannabeAdmin)
+	public void Restart(NetworkPlayer claimed, NetworkMessageInfo info)
 	{
+		NetworkPlayer wannabeAdmin = info.sender;
 		if(IsAdmin(wannabeAdmin))
 			Global.restartFlag = true;
 		else
@@ -440,8 +441,9 @@ public class Chat : MonoBehaviour
 	}
 
 	[RPC]
-	public void RestartServer(NetworkPlayer wannabeAdmin)
+	public void RestartServer(NetworkPlayer claimed, NetworkMessageInfo info)
 	{
+		NetworkPlayer wannabeAdmin = info.sender;
 		if(IsAdmin(wannabeAdmin))
 			Global.restartServerFlag = true;
 		else
@@ -450,8 +452,9 @@ public class Chat : MonoBehaviour
 	}
 	
 	[RPC]
-	public void SetPW(NetworkPlayer wannabeAdmin, string newPW)
+	public void SetPW(NetworkPlayer claimed, string newPW, NetworkMessageInfo info)
 	{
+		NetworkPlayer wannabeAdmin = info.sender;
 		if(IsAdmin(wannabeAdmin))
 			Network.incomingPassword = newPW.ToLower();
 		else
@@ -460,8 +463,9 @@ public class Chat : MonoBehaviour
 	}
 	
 	[RPC]
-	public void SetAdminPW(NetworkPlayer wannabeAdmin, string newPW)
+	public void SetAdminPW(NetworkPlayer claimed, string newPW, NetworkMessageInfo info)
 	{
+		NetworkPlayer wannabeAdmin = info.sender;
 		if(IsAdmin(wannabeAdmin))
 			Global.adminPassword = newPW.ToLower();
 		else
@@ -471,8 +475,9 @@ public class Chat : MonoBehaviour
 	}
 	
 	[RPC]
-	public void KickPlayer(string name, NetworkPlayer wannabeAdmin)
+	public void KickPlayer(string name, NetworkPlayer claimed, NetworkMessageInfo info)
 	{
+		NetworkPlayer wannabeAdmin = info.sender;
 
 		if(IsAdmin(wannabeAdmin))
 			KickPlayer(name);

@@ -244,6 +244,9 @@ public class DemoRecorder : MonoBehaviour
 		else
 		{
 			players = GameObject.FindGameObjectsWithTag("Player");
+			playerName = new string[players.Length];
+			for(int i = 0; i < players.Length; i++)
+				playerName[i] = players[i].transform.name;
 			return true;
 		}
 		

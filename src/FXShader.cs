@@ -24,9 +24,8 @@ public class FXShader : MonoBehaviour
 			Vector2 t = texCoords[n];
 			t.x -= 0.5f;
 			t.y -= 0.5f;
-			// The y result subtracts the cos term, so the output is mirrored as well as rotated.
 			result[n].x = t.x * cospi + t.y * sinpi + 0.5f;
-			result[n].y = t.x * sinpi - t.y * cospi + 0.5f;
+			result[n].y = t.y * cospi - t.x * sinpi + 0.5f;
 		}
 		return result;
 	}

@@ -124,7 +124,7 @@ public class FootballBehaviour : MonoBehaviour
 
 	    	if(currVelocity.sqrMagnitude > maxVelocity * maxVelocity){
 	    		
-	    		rigidbody.velocity *= maxVelocity * maxVelocity / currVelocity.sqrMagnitude;
+	    		rigidbody.velocity *= maxVelocity / currVelocity.magnitude;
 	    		ballVelocity= rigidbody.velocity;
 	    	}
 	    }
@@ -289,7 +289,7 @@ public class FootballBehaviour : MonoBehaviour
     			shootingPlayer = GetPlayer(info.sender);
     		}
 
-    		if(shootForce > 900)
+    		if(shootForce > 900 && shootingPlayer != null)
     			Debug.Log("### HIGH SHOOT FORCE ### playername: " + shootingPlayer.transform.name + " - shootForce: " + shootForce);
 
     		if(shootingPlayer != null){

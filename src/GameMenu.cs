@@ -309,7 +309,7 @@ public class GameMenu : MonoBehaviour
         GUILayout.EndHorizontal();
 
         GUILayout.BeginHorizontal();
-        GUILayout.Label(LNG.Get("MENU_HOSTIP"));
+        GUILayout.Label(LNG.Get("MENU_PORT"));
         hostPort = GUILayout.TextField(hostPort, 5, GUILayout.Width(rightColumnWidth));
         GUILayout.EndHorizontal();
 
@@ -714,7 +714,7 @@ public class GameMenu : MonoBehaviour
 			go.SendMessage("OnNetworkLoadedLevel", SendMessageOptions.DontRequireReceiver);
     }
 
-	public void Main()
+	public void Awake()
 	{
 		DontDestroyOnLoad(this);
 	}	

@@ -273,7 +273,10 @@ public class InGameMenu : MonoBehaviour
 		}
 		
 		if( testName != Global.myPlayer.name )
+		{
 			Global.myPlayer.name = testName;
+			Global.changeNameFlag = true;
+		}
 	}
 
 	public void OnGUI()

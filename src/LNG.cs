@@ -108,6 +108,7 @@ public class LNG : MonoBehaviour
 				LanguageText.Add( "MENU_CONNECT", "Verbinde" );
 				LanguageText.Add( "MENU_LANFLAG", "Ist LAN Spiel:");
 				LanguageText.Add( "MENU_HOSTIP", "Host-IP:" );
+				LanguageText.Add( "MENU_PORT", "Port:" );
 				LanguageText.Add( "MENU_AIMHELP", "Zielhilfe:" );
 				LanguageText.Add( "MENU_DEMONAME", "Dateiname:" );
 				LanguageText.Add( "MENU_STARTDEMOPLAYER", "Starte Demo" );
@@ -228,6 +229,7 @@ public class LNG : MonoBehaviour
 				LanguageText.Add( "MENU_CONNECT", "Connect" );
 				LanguageText.Add( "MENU_LANFLAG", "Is LAN game:");
 				LanguageText.Add( "MENU_HOSTIP", "Host-IP:" );
+				LanguageText.Add( "MENU_PORT", "Port:" );
 				LanguageText.Add( "MENU_AIMHELP", "Aim assist.:" );
 				LanguageText.Add( "MENU_DEMONAME", "Filename:" );
 				LanguageText.Add( "MENU_STARTDEMOPLAYER", "Play Demo" );

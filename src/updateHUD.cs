@@ -20,7 +20,7 @@ public class updateHUD : MonoBehaviour
     {
         // A dedicated server has no screen, so the HUD is removed there.
         if (MasterServer.dedicatedServer)
-            Destroy(this.gameObject);
+            DestroyImmediate(this.gameObject);
         else
         {
             fitnessHud = transform.Find("fitnessBar");

@@ -60,16 +60,19 @@ public class DemoTests
 	}
 
 	[Fact]
-	public void APlayerWhoLeftIsWrittenAsGoneAndALongDemoNameIsCut()
+	public void PlayersWhoLeftAreWrittenAsGoneEvenInTheFirstSecondAndALongDemoNameIsCut()
 	{
 		string data = Play.Fresh();
 		Play.Singleplayer(2, 0, "Join Specs");
 		Play.Chat("/startdemo averyveryverylongname");
-		Play.Seconds(1.5f);
+		Play.Seconds(0.5f);
+		Object.Destroy(GameObject.Find("[BOT0]"));
+		Play.Seconds(1);
 		Object.Destroy(GameObject.Find("[BOT1]"));
 		Play.Seconds(1.5f);
 		Play.Chat("/stopdemo");
 		string demo = File.ReadAllText(Path.Combine(data, "averyveryveryl.bfd"));
+		Assert.Contains("d:[BOT0];", demo);
 		string gone = demo.Split('\n').First(l => l.Contains("d:[BOT1];"));
 		Assert.DoesNotContain("[BOT1]:", demo.Substring(demo.IndexOf(gone) + gone.Length));
 	}

@@ -59,6 +59,17 @@ public static class Play
 
 	public static string Screen => Commands.ScreenText();
 
+	/// <summary>What the game logged while the action ran.</summary>
+	public static string Logged(Action action)
+	{
+		TextWriter was = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try { action(); }
+		finally { Console.SetOut(was); }
+		return log.ToString();
+	}
+
 	/// <summary>Enter, the text, Enter: a chat line or a command.</summary>
 	public static void Chat(string text) => Do("press Return", "type 0 " + text, "press Return");
 

@@ -92,7 +92,7 @@ public class ReusableScriptsTests
 		Play.Fresh(false);
 		Time.time = 1;
 		Vector2[] rotated = FXShader.tcRotate(new[] { new Vector2(1, 0.5f), new Vector2(0.5f, 1) }, 90);
-		Near(new Vector2(0.5f, 1), rotated[0]);
+		Near(new Vector2(0.5f, 0), rotated[0]);
 		Near(new Vector2(1, 0.5f), rotated[1]);
 		Time.time = 2;
 		Near(new Vector2(1.1f, -0.3f), FXShader.tcScroll(new[] { new Vector2(0.1f, 0.2f) }, 0.5f, -0.25f)[0]);

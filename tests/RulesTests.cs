@@ -59,11 +59,11 @@ public class RulesTests
 	}
 
 	[Fact]
-	public void ADedicatedServerRestartsTheMatchAfterGameOver()
+	public void ADedicatedServerDropsTheHudAndRestartsTheMatchAfterGameOver()
 	{
 		Play.Fresh();
-		Play.Singleplayer(0, 0, "Join Specs");
 		MasterServer.dedicatedServer = true;
+		Assert.DoesNotContain("Exception", Play.Logged(() => Play.Singleplayer(0, 0, "Join Specs")));
 		Global.timeElapsed = Global.gameDuration + 1;
 		Play.Frames(2);
 		Assert.True(Global.gameOverFlag);
@@ -72,7 +72,7 @@ public class RulesTests
 	}
 
 	[Fact]
-	public void BotsAreSlowerWhenEasyAndStandStillWhileTheMenuIsOpen()
+	public void BotsAreSlowerWhenEasyAndStandStillWhileTheMenuIsOpenOrNoBallIsThere()
 	{
 		Play.Fresh();
 		Play.Singleplayer(1, 1);
@@ -84,10 +84,12 @@ public class RulesTests
 		Play.Do("press Esc");
 		Play.Seconds(1);
 		Assert.NotEqual(before[0], bots[0].transform.position);
+		Global.football = null;
+		Assert.DoesNotContain("Exception", Play.Logged(() => Play.Frames(2)));
 	}
 
 	[Fact]
-	public void AShotReachesTheBallOnlyWithinReachAndTheBarFollowsFitness()
+	public void AShotReachesTheBallOnlyWithinReachTheBallKeepsToItsTopSpeedAndTheBarFollowsFitness()
 	{
 		Play.Fresh();
 		Play.Singleplayer(0, 0, "Join Green");
@@ -99,6 +101,9 @@ public class RulesTests
 		Play.Seconds(0.3f);
 		Assert.True(Global.football.rigidbody.velocity.magnitude > 3);
 		Assert.Equal(1, Statistic.teamAballContacts);
+		Global.football.rigidbody.velocity = new Vector3(40, 0, 30);
+		Play.Frames(1);
+		Assert.InRange(Global.football.rigidbody.velocity.magnitude, 24.5f, 25.5f);
 
 		Global.playerFitness = 37.5f;
 		Play.Frames(1);
@@ -131,19 +136,27 @@ public class RulesTests
 		Assert.Equal("Blobinho1", Global.myPlayer.name);
 
 		Chat chat = (Chat)Object.FindObjectOfType(typeof(Chat));
-		Assert.False(chat.IsAdmin(new NetworkPlayer(1)));
-		chat.AdminLogin("wrong", new NetworkPlayer(1));
-		Assert.False(chat.IsAdmin(new NetworkPlayer(1)));
-		chat.AdminLogin("change me", new NetworkPlayer(1));
-		Assert.True(chat.IsAdmin(new NetworkPlayer(1)));
+		NetworkPlayer one = new NetworkPlayer(1);
+		NetworkMessageInfo fromOne = new NetworkMessageInfo { sender = one }, fromTwo = new NetworkMessageInfo { sender = new NetworkPlayer(2) };
+		Assert.False(chat.IsAdmin(one));
+		Engine.Call(chat, "AdminLogin", new object[] { "wrong", one }, fromOne);
+		Assert.False(chat.IsAdmin(one));
+		// The admin password is kept in lower case; typed as it was set, it still logs in.
+		Play.Chat("/setadminpw Chief");
+		Engine.Call(chat, "AdminLogin", new object[] { "Chief", one }, fromOne);
+		Assert.True(chat.IsAdmin(one));
 		Assert.False(chat.IsAdmin(new NetworkPlayer(2)));
+		// A request counts for the player who sent it, not for the one it names.
+		Engine.Call(chat, "SetPW", new object[] { one, "taken" }, fromTwo);
+		Engine.Call(chat, "SetAdminPW", new object[] { one, "taken" }, fromTwo);
+		Engine.Call(chat, "Restart", new object[] { one }, fromTwo);
+		Assert.Equal(("singleplayer123", "chief", false), (UnityEngine.Network.incomingPassword, Global.adminPassword, Global.restartFlag));
 	}
 
-	static BitStream State(Vector3 pos, bool blob)
+	static BitStream State(Vector3 pos, bool blob, Vector3 velocity = default)
 	{
 		BitStream w = new BitStream(null);
 		Quaternion rot = Quaternion.identity;
-		Vector3 velocity = Vector3.zero;
 		int ani = 1;
 		float arrow = 0;
 		bool trail = false;
@@ -183,5 +196,12 @@ public class RulesTests
 		Play.Frames(1);
 		Assert.InRange(blob.transform.position.x, 13, 15.5f);
 		Assert.InRange(Global.football.position.z, 13, 15.5f);
+
+		// Without new states the figure's collider runs ahead at most maxExpolDur (0.2 s) of the last velocity;
+		// Network.time is real time.
+		Engine.Call(netCode, "OnSerializeNetworkView", new object[] { State(new Vector3(20, 0, 0), true, new Vector3(10, 0, 0)) }, new NetworkMessageInfo { timestamp = now });
+		System.Threading.Thread.Sleep(500);
+		Play.Frames(1);
+		Assert.InRange(blob.transform.Find("collider").position.x, 21.5f, 22.5f);
 	}
 }

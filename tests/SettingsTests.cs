@@ -24,6 +24,8 @@ public class SettingsTests : System.IDisposable
 		Global.port = saved ? 25700 : 25678;
 		Global.instantStart = saved;
 		Global.gameLength = saved ? 9 : 6;
+		Global.masterServerIp = saved ? "127.0.0.1" : "203.0.113.10";
+		Global.masterServerPort = saved ? 23466 : 12345;
 	}
 
 	[Fact]
@@ -38,6 +40,7 @@ public class SettingsTests : System.IDisposable
 		Assert.Equal(("Kicker", 40, 5, 12, "deutsch", true), (Global.playerName, Global.volume, Global.tuneInpol, Global.chatLineTimeout, Global.language, Global.aimhelp));
 		Assert.Equal((20f, 6, true, "secret", "boss"), (Network.sendRate, Global.maxPlayers, Global.dedicated, Global.password, Global.adminPassword));
 		Assert.Equal((25700, true, 9), (Global.port, Global.instantStart, Global.gameLength));
+		Assert.Equal(("127.0.0.1", 23466), (Global.masterServerIp, Global.masterServerPort));
 	}
 
 	[Fact]

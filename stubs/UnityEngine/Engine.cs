@@ -84,9 +84,6 @@ namespace UnityEngine
 					s.awoken = true;
 					Call(s, "Awake");
 				}
-			foreach (MonoBehaviour s in list)
-				if (Object.Alive(s))
-					Call(s, "Main");
 		}
 
 		internal static Type TypeByName(string name) => AppDomain.CurrentDomain.GetAssemblies()

@@ -488,7 +488,7 @@ namespace UnityEngine
 					if (target > 0 && isServer)
 						break;
 					if (view)
-						Deliver(view, name, args, sender, stamp);
+						Deliver(view, name, args, isServer ? from.player : sender, stamp);
 					else
 						Debug.Log("Could't invoke RPC function '" + name + "' because the networkView '" + viewId + "' doesn't exist");
 					break;
