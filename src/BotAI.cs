@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Boo.Lang.Runtime;
 
 /// <summary>
 /// Bot player: each frame it picks a move target (the ball, or a defensive spot between its own
@@ -197,7 +196,7 @@ public class BotAI : MonoBehaviour {
 				// the ball never count as nearest.
 				float nearestSqrDist = 10000;
 				for(int n=0; n<Global.playersArray.length; n=n+1) {
-					cPlayer node = (cPlayer)RuntimeServices.Coerce(Global.playersArray[n], typeof(cPlayer));
+					cPlayer node = (cPlayer)Global.playersArray[n];
 					if(node.transform == transform ||node.transform==null) continue;
 					float distToFootball = (node.transform.position-Global.football.position).sqrMagnitude;
 					// Only a closer teammate clears the flag. A closer enemy does not, so one bot
@@ -462,13 +461,13 @@ public class BotAI : MonoBehaviour {
 	
 	public void IgnoreBallCollision() {
 		if(collider) //Gibt es Collider?
-			Physics.IgnoreCollision((Collider)RuntimeServices.Coerce(Global.football.collider, typeof(Collider)), (Collider)RuntimeServices.Coerce(collider, typeof(Collider)));		
+			Physics.IgnoreCollision(Global.football.collider, collider);		
 		// Collision with the ball is restored after 1 second.
 		Invoke("InvokedBallCollisionReactivation", 1);
 	}
 	
 	public void InvokedBallCollisionReactivation() {
 	if(collider) //Gibt es Collider?
-			Physics.IgnoreCollision((Collider)RuntimeServices.Coerce(Global.football.collider, typeof(Collider)), (Collider)RuntimeServices.Coerce(collider, typeof(Collider)), false);		
+			Physics.IgnoreCollision(Global.football.collider, collider, false);		
 	}
 }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text;
-using Boo.Lang.Runtime;
 using UnityEngine;
 
 [Serializable]
@@ -30,7 +29,7 @@ public class DemoManager : MonoBehaviour
 		Global.recordDemo = true;
 		// The file lives in Application.dataPath with ".bfd" appended; an existing file of that
 		// name is replaced.
-		Global.demoName = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(Application.dataPath, "/"), dname), ".bfd");
+		Global.demoName = Application.dataPath + "/" + dname + ".bfd";
 		if (File.Exists(Global.demoName))
 		{
 			File.Delete(Global.demoName);
@@ -39,7 +38,7 @@ public class DemoManager : MonoBehaviour
 		sw = new StreamWriter(fs, Encoding.UTF8);
 		// The opening score goes into Global.demoBuffer, not the file; for goals 2 and 1 it
 		// appends "s1:2;s2:1;".
-		Global.demoBuffer = RuntimeServices.op_Addition(Global.demoBuffer, RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("s1:", (object)Statistic.goalsA), ";s2:"), (object)Statistic.goalsB), ";"));
+		Global.demoBuffer = Global.demoBuffer + "s1:" + Statistic.goalsA + ";s2:" + Statistic.goalsB + ";";
 	}
 
 	public static void StopRecordDemo()
@@ -74,15 +73,15 @@ public class DemoManager : MonoBehaviour
 		}
 		Global.playDemo = true;
 		// The name is first tried as given, then with ".bfd" added.
-		Global.demoName = RuntimeServices.op_Addition(RuntimeServices.op_Addition(Application.dataPath, "/"), dname);
+		Global.demoName = Application.dataPath + "/" + dname;
 		if (File.Exists(Global.demoName))
 		{
 			fsr = new StreamReader(Global.demoName, Encoding.UTF8);
 			res = true;
 		}
-		else if (File.Exists(RuntimeServices.op_Addition(Global.demoName, ".bfd")))
+		else if (File.Exists(Global.demoName + ".bfd"))
 		{
-			fsr = new StreamReader(RuntimeServices.op_Addition(Global.demoName, ".bfd"), Encoding.UTF8);
+			fsr = new StreamReader(Global.demoName + ".bfd", Encoding.UTF8);
 			res = true;
 		}
 		else

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Boo.Lang.Runtime;
 
 /// <summary>
 /// Records or plays back a match replay, depending on Global.recordDemo and Global.playDemo. Each

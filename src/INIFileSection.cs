@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Boo.Lang.Runtime;
 using UnityEngine;
 
 /// <summary>
@@ -52,7 +51,7 @@ public class INIFileSection
 		{
 			// A missing key reads as null and falls back to defaultValue without logging; the
 			// catch handles other failures, such as a null key.
-			string result = (string)RuntimeServices.Coerce(values[key], typeof(string));
+			string result = (string)values[key];
 			if (result == null)
 			{
 				result = defaultValue;
@@ -61,7 +60,7 @@ public class INIFileSection
 		}
 		catch (Exception)
 		{
-			Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Key = ", key), " was not found."));
+			Debug.Log("Key = " + key + " was not found.");
 			return defaultValue;
 		}
 	}

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
-using Boo.Lang.Runtime;
 using UnityEngine;
-using RuntimeServices = Boo.Lang.Runtime.RuntimeServices;
 
 /// <summary>
 /// Holds the interface text for one language at a time, keyed by identifiers such as "MENU_VOLUME";
@@ -47,7 +45,7 @@ public class LNG : MonoBehaviour
 		{
 			// Hashtable returns null for an absent key, and that null is handled below; a null
 			// sKey makes the indexer throw, which the catch handles.
-			sRet = (string)RuntimeServices.Coerce(LanguageText[sKey], typeof(string));
+			sRet = (string)LanguageText[sKey];
 			if( sRet == null )
 				sRet = "!!Key = " + sKey + " not found!!";
 			return sRet;
@@ -75,7 +73,7 @@ public class LNG : MonoBehaviour
 				LanguageText.Add( "MENU_TESTCON2", "Wiederhole Test..." );
 				// The credits are built from concatenated pieces; keep the "\n\n" after each
 				// heading so the layout matches the English branch.
-				LanguageText.Add( "MENU_CREDITS", RuntimeServices.op_Addition("Spiel von:\n\n"  , "  Alex \"Coder\" Example\n\n") + "Musik & Additional 2d-Art:\n\n" + "  Sam \"tunes\" Sample\n\n" + "Besonderer Dank an:\n\n" + "  Chris \"Helper\" Doe\n" + "  Example Gaming Community\n" + "  Tester & fansite.example\n" + "  Jamie & Pat Placeholder\n" +
+				LanguageText.Add( "MENU_CREDITS", "Spiel von:\n\n" + "  Alex \"Coder\" Example\n\n" + "Musik & Additional 2d-Art:\n\n" + "  Sam \"tunes\" Sample\n\n" + "Besonderer Dank an:\n\n" + "  Chris \"Helper\" Doe\n" + "  Example Gaming Community\n" + "  Tester & fansite.example\n" + "  Jamie & Pat Placeholder\n" +
 					"  Robin Roe\n" + "  Net_Player\n" + "  webhost.example\n" + "  Kim \"Ace\" Testperson\n"  + "  Lee Musterfrau\n");
 				// The NAT test messages stay in English in both branches.
 				LanguageText.Add( "MENU_CONTEST1", "Problem determining NAT capabilities");
@@ -200,7 +198,7 @@ public class LNG : MonoBehaviour
 				LanguageText.Add( "MENU_LANGUAGE", "Language:" );
 				LanguageText.Add( "MENU_TESTCON", "Test Connection" );
 				LanguageText.Add( "MENU_TESTCON2", "Redoing connection test..." );
-				LanguageText.Add( "MENU_CREDITS", RuntimeServices.op_Addition("Game By:\n\n"  , "  Alex \"Coder\" Example\n\n") + "Music & Additional 2d-Art:\n\n" + "  Sam \"tunes\" Sample\n\n" + "Special Thanks to:\n\n" + "  Chris \"Helper\" Doe\n" + "  Example Gaming Community\n" + "  Tester & fansite.example\n" + "  Jamie & Pat Placeholder\n" +
+				LanguageText.Add( "MENU_CREDITS", "Game By:\n\n" + "  Alex \"Coder\" Example\n\n" + "Music & Additional 2d-Art:\n\n" + "  Sam \"tunes\" Sample\n\n" + "Special Thanks to:\n\n" + "  Chris \"Helper\" Doe\n" + "  Example Gaming Community\n" + "  Tester & fansite.example\n" + "  Jamie & Pat Placeholder\n" +
 					"  Robin Roe\n" + "  Net_Player\n" + "  webhost.example\n" + "  Kim \"Ace\" Testperson\n"  + "  Lee Musterfrau\n");
 				LanguageText.Add( "MENU_CONTEST1", "Problem determining NAT capabilities");
 				LanguageText.Add( "MENU_CONTEST2", "Undetermined NAT capabilities");

@@ -1,5 +1,4 @@
 using System;
-using Boo.Lang.Runtime;
 using UnityEngine;
 using Random = System.Random;
 
@@ -14,7 +13,7 @@ public class RandomInt : MonoBehaviour
 	
 	public static void Init()
 	{
-		if( RuntimeServices.EqualityOperator(rnd, null) )
+		if( rnd == null )
 			rnd = new Random();
 	}
 	

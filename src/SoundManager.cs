@@ -1,7 +1,5 @@
 using System;
-using Boo.Lang.Runtime;
 using UnityEngine;
-using RuntimeServices = Boo.Lang.Runtime.RuntimeServices;
 
 [System.Serializable]
 public class SoundManager : MonoBehaviour
@@ -101,7 +99,7 @@ public class SoundManager : MonoBehaviour
 		// Without multiPlay, returns early when a root object with the prefixed clip name, with or
 		// without "(clone)", already exists, which means that clip is still playing.
 		if( multiPlay == false )
-			if( GameObject.Find(RuntimeServices.op_Addition("/" + createSoundPrefix, aclip.name)) != null || GameObject.Find(RuntimeServices.op_Addition("/" + createSoundPrefix, RuntimeServices.op_Addition(aclip.name, "(clone)"))) != null )
+			if( GameObject.Find("/" + createSoundPrefix + aclip.name) != null || GameObject.Find("/" + createSoundPrefix + aclip.name + "(clone)") != null )
 				return;
 				
 		GameObject soundGO = new GameObject();

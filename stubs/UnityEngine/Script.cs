@@ -1,6 +1,6 @@
-// Stand-in for the script languages' runtimes that the converted scripts call: UnityScript's
-// dynamic Array and helpers, and Boo's RuntimeServices. Only the members the scripts use, with
-// plain .NET semantics; no duck typing.
+// Stand-in for the script language's runtime that the converted scripts call: UnityScript's
+// dynamic Array and helpers. Only the members the scripts use, with plain .NET semantics; no duck
+// typing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -51,21 +51,5 @@ namespace UnityScript.Lang
 
 		/// <summary>Writes a changed value back to the collection; the enumerated values here are references, so nothing is left to do.</summary>
 		public static void Update(IEnumerator e, object newValue) { }
-	}
-}
-
-namespace Boo.Lang.Runtime
-{
-	public static class RuntimeServices
-	{
-		/// <summary>The value as the type: itself where it already is one, else converted.</summary>
-		public static object Coerce(object value, Type toType) =>
-			value == null || toType.IsInstanceOfType(value) ? value : Convert.ChangeType(value, toType);
-
-		public static string op_Addition(string lhs, string rhs) => lhs + rhs;
-
-		public static string op_Addition(string lhs, object rhs) => lhs + rhs;
-
-		public static bool EqualityOperator(object lhs, object rhs) => Equals(lhs, rhs);
 	}
 }
