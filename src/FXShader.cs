@@ -14,12 +14,12 @@ public class FXShader : MonoBehaviour
 	/// </summary>
 	public static Vector2[] tcRotate(Vector2[] texCoords, float anglesPerSecond)
 	{
-		Vector2[] result = new Vector2[UnityScript.Lang.Extensions.get_length((Array)texCoords)];
+		Vector2[] result = new Vector2[texCoords.Length];
 		// pi / (180 / a) * time equals a * time in radians; for a = 90 at time 1 the angle is
 		// pi/2.
 		float cospi = Mathf.Cos(3.14159274f / (180f / anglesPerSecond) * Time.time);
 		float sinpi = Mathf.Sin(3.14159274f / (180f / anglesPerSecond) * Time.time);
-		for (int n = 0; n < UnityScript.Lang.Extensions.get_length((Array)result); n++)
+		for (int n = 0; n < result.Length; n++)
 		{
 			Vector2 t = texCoords[n];
 			t.x -= 0.5f;
@@ -35,8 +35,8 @@ public class FXShader : MonoBehaviour
 	/// </summary>
 	public static Vector2[] tcScroll(Vector2[] texCoords, float uScale, float vScale)
 	{
-		Vector2[] result = new Vector2[UnityScript.Lang.Extensions.get_length((Array)texCoords)];
-		for (int n = 0; n < UnityScript.Lang.Extensions.get_length((Array)result); n++)
+		Vector2[] result = new Vector2[texCoords.Length];
+		for (int n = 0; n < result.Length; n++)
 		{
 			Vector2 t = texCoords[n];
 			t.x += Time.time * uScale;
@@ -49,11 +49,11 @@ public class FXShader : MonoBehaviour
 
 	public static Vector2[] tcStretch(Vector2[] texCoords, WaveForm wave, float @base, float amplitude, float frequency, float phase)
 	{
-		Vector2[] result = new Vector2[UnityScript.Lang.Extensions.get_length((Array)texCoords)];
+		Vector2[] result = new Vector2[texCoords.Length];
 		// Scales about the centre by the inverse wave value; a wave value of 0 makes the factor
 		// infinite.
 		float factor = 1 / Eval(wave, @base, amplitude, frequency, phase);
-		for (int n = 0; n < UnityScript.Lang.Extensions.get_length((Array)result); n++)
+		for (int n = 0; n < result.Length; n++)
 		{
 			Vector2 t = texCoords[n];
 			t.x = (t.x - 0.5f) * factor + 0.5f;
@@ -65,12 +65,12 @@ public class FXShader : MonoBehaviour
 
 	public static Vector2[] tcTurbulence(Vector2[] texCoords, float amplitude, float frequency, float phase)
 	{
-		Vector2[] result = new Vector2[UnityScript.Lang.Extensions.get_length((Array)texCoords)];
+		Vector2[] result = new Vector2[texCoords.Length];
 		// One phase value is shared by all coordinates; only each coordinate's own value varies
 		// the offset.
 		float s = (phase + Time.time) * frequency;
 		float k = amplitude;
-		for (int n = 0; n < UnityScript.Lang.Extensions.get_length((Array)result); n++)
+		for (int n = 0; n < result.Length; n++)
 		{
 			Vector2 t = texCoords[n];
 			t.x += Mathf.Sin((t.x * k + s) * 3.14159274f) * k;
@@ -85,12 +85,12 @@ public class FXShader : MonoBehaviour
 	/// </summary>
 	public static Vector3[] vertWave(Vector3[] verts, Vector3[] normals, WaveForm wave, float @base, float amplitude, float frequency, float phase, float waveSize)
 	{
-		Vector3[] result = new Vector3[UnityScript.Lang.Extensions.get_length((Array)verts)];
+		Vector3[] result = new Vector3[verts.Length];
 		float curr = default(float);
 		float factor = default(float);
 		Vector3 n = default(Vector3);
 		Vector3 v = default(Vector3);
-		for (int m = 0; m < UnityScript.Lang.Extensions.get_length((Array)result); m++)
+		for (int m = 0; m < result.Length; m++)
 		{
 			n = normals[m];
 			v = verts[m];
@@ -127,10 +127,10 @@ public class FXShader : MonoBehaviour
 
 	public static Color[] rgbGen(Color[] clrs, WaveForm wave, float @base, float amplitude, float frequency, float phase)
 	{
-		Color[] result = new Color[UnityScript.Lang.Extensions.get_length((Array)clrs)];
+		Color[] result = new Color[clrs.Length];
 		float factor = default(float);
-		print(UnityScript.Lang.Extensions.get_length((Array)clrs));
-		for (int n = 0; n < UnityScript.Lang.Extensions.get_length((Array)result); n++)
+		print(clrs.Length);
+		for (int n = 0; n < result.Length; n++)
 		{
 			// The wave does not depend on n, so every colour gets the same grey and alpha.
 			factor = Eval(wave, @base, amplitude, frequency, phase);
@@ -226,14 +226,9 @@ public class FXShader : MonoBehaviour
 				m.color = t = l;
 			}
 		}
-		System.Collections.IEnumerator enumerator = UnityScript.Lang.UnityRuntimeServices.GetEnumerator(transf);
-		while (enumerator.MoveNext())
+		foreach (Transform child in transf)
 		{
-			Transform child = (Transform)((Transform)enumerator.Current);
-			{
-				SetMaterialAlpha(child, alpha);
-				UnityScript.Lang.UnityRuntimeServices.Update(enumerator, (object)child);
-			}
+			SetMaterialAlpha(child, alpha);
 		}
 	}
 

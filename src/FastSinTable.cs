@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityScript.Lang;
 
 /// <summary>
 /// Holds a table that must be filled by Init before any use; until then sinTable is null.
@@ -21,7 +20,7 @@ public class FastSinTable : MonoBehaviour
 	{
 		// Entries 0 and 360 are both 0 so an index of exactly 360 needs no wrap; other indices
 		// must be reduced to 0..360 by the caller.
-		sinTable = (float[])new UnityScript.Lang.Array(new object[]
+		sinTable = new float[]
 		{
 			0f, 
 			0.01745241f, 
@@ -384,7 +383,7 @@ public class FastSinTable : MonoBehaviour
 			0.03489912f * -1, 
 			0.01745213f * -1, 
 			0f
-		}).ToBuiltin(typeof(float));
+		};
 	}
 
 	public virtual void Main()

@@ -41,40 +41,27 @@ public class ShowSkeleton : MonoBehaviour
 		ShowSkeleton _ShowSkeleton = this;
 		// Enumerating a Transform visits only its direct children, so depth comes from the
 		// recursion below.
-		System.Collections.IEnumerator enumerator = UnityScript.Lang.UnityRuntimeServices.GetEnumerator(p);
-		while (enumerator.MoveNext())
+		foreach (Transform child in p)
 		{
-			Transform child = (Transform)((Transform)enumerator.Current);
-			{
-				Debug.DrawLine(p.position, child.position, skeletonColor);
-				UnityScript.Lang.UnityRuntimeServices.Update(enumerator, (object)child);
-				// Recursion depth equals hierarchy depth; each child is drawn once, linked to its
-				// own parent.
-				_ShowSkeleton.DrawSkeletonRecurse(child);
-				UnityScript.Lang.UnityRuntimeServices.Update(enumerator, (object)child);
-			}
+			Debug.DrawLine(p.position, child.position, skeletonColor);
+			// Recursion depth equals hierarchy depth; each child is drawn once, linked to its
+			// own parent.
+			_ShowSkeleton.DrawSkeletonRecurse(child);
 		}
 	}
 
 	public virtual void DrawGizmoSkeletonRecurse(Transform p)
 	{
 		ShowSkeleton _ShowSkeleton = this;
-		System.Collections.IEnumerator enumerator = UnityScript.Lang.UnityRuntimeServices.GetEnumerator(p);
-		while (enumerator.MoveNext())
+		foreach (Transform child in p)
 		{
-			Transform child = (Transform)((Transform)enumerator.Current);
-			{
-				// Colour is set per segment because the recursive call below leaves Gizmos.color
-				// red.
-				Gizmos.color = Color.white;
-				Gizmos.DrawLine(child.position, p.position);
-				UnityScript.Lang.UnityRuntimeServices.Update(enumerator, (object)child);
-				Gizmos.color = Color.red;
-				Gizmos.DrawWireSphere(child.position, jointRadius);
-				UnityScript.Lang.UnityRuntimeServices.Update(enumerator, (object)child);
-				_ShowSkeleton.DrawGizmoSkeletonRecurse(child);
-				UnityScript.Lang.UnityRuntimeServices.Update(enumerator, (object)child);
-			}
+			// Colour is set per segment because the recursive call below leaves Gizmos.color
+			// red.
+			Gizmos.color = Color.white;
+			Gizmos.DrawLine(child.position, p.position);
+			Gizmos.color = Color.red;
+			Gizmos.DrawWireSphere(child.position, jointRadius);
+			_ShowSkeleton.DrawGizmoSkeletonRecurse(child);
 		}
 	}
 
