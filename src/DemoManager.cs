@@ -15,10 +15,6 @@ public class DemoManager : MonoBehaviour
 
 	private static StreamReader fsr;
 
-	public DemoManager()
-	{
-	}
-
 	public static void StartRecordDemo(string dname)
 	{
 		// Recording never starts while a recording or playback is already running.
@@ -119,9 +115,5 @@ public class DemoManager : MonoBehaviour
 			result = fsr.ReadLine();
 		}
 		return result;
-	}
-
-	public virtual void Main()
-	{
 	}
 }

@@ -4,10 +4,6 @@ using UnityEngine;
 [Serializable]
 public class FXShader : MonoBehaviour
 {
-	public FXShader()
-	{
-	}
-
 	/// <summary>
 	/// Rotates coordinates about the texture centre (0.5, 0.5) by anglesPerSecond times Time.time
 	/// degrees.
@@ -230,9 +226,5 @@ public class FXShader : MonoBehaviour
 		{
 			SetMaterialAlpha(child, alpha);
 		}
-	}
-
-	public virtual void Main()
-	{
 	}
 }

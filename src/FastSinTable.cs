@@ -9,10 +9,6 @@ public class FastSinTable : MonoBehaviour
 {
 	public static float[] sinTable;
 
-	public FastSinTable()
-	{
-	}
-
 	/// <summary>
 	/// Fills 361 entries, so index d holds sin(d degrees) for whole degrees 0 to 360 inclusive.
 	/// </summary>
@@ -384,9 +380,5 @@ public class FastSinTable : MonoBehaviour
 			0.01745213f * -1, 
 			0f
 		};
-	}
-
-	public virtual void Main()
-	{
 	}
 }

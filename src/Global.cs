@@ -139,8 +139,4 @@ public class Global : MonoBehaviour
 		initPlayersDone = false;
 		timeElapsed = 0f;
 	}
-
-	public virtual void Main()
-	{
-	}
 }

@@ -309,11 +309,4 @@ public class LNG : MonoBehaviour
 				
 		}
 	}
-	public void Main()
-	{
-	}
-	
-	public LNG()
-	{
-	}
 }

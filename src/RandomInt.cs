@@ -49,8 +49,4 @@ public class RandomInt : MonoBehaviour
 		x = (float)rnd.NextDouble();
 		return start + (end - start) * x;
 	}
-	
-	public void Main()
-	{
-	}
 }

@@ -64,8 +64,4 @@ public class ShowSkeleton : MonoBehaviour
 			_ShowSkeleton.DrawGizmoSkeletonRecurse(child);
 		}
 	}
-
-	public virtual void Main()
-	{
-	}
 }

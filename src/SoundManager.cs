@@ -127,8 +127,4 @@ public class SoundManager : MonoBehaviour
 			AudioListener.volume = newVolume*0.01F;
 		}
 	}
-
-	public void Main()
-	{
-	}
 }

@@ -33,8 +33,4 @@ public class TimedObjectDestructor : MonoBehaviour
 		}
 		UnityEngine.Object.DestroyObject(gameObject);
 	}
-
-	public virtual void Main()
-	{
-	}
 }
