@@ -65,7 +65,7 @@ public class BlobControl : MonoBehaviour
 		{
 			trail.enabled = false;
 			aniScript.curAni = eBlobAni.idle;
-			controller.Move(Vector3.up * gravity * -1 * dTime);
+			controller.Move(Vector3.up * -gravity * dTime);
 			return;
 		}
 
@@ -108,7 +108,7 @@ public class BlobControl : MonoBehaviour
 			}
 		}
 		else
-			motion.y = gravity * -1 * dTime;
+			motion.y = -gravity * dTime;
 		controller.Move(motion);
 
 		bool shoot = Input.GetButton("Fire1");

@@ -296,7 +296,7 @@ public class BlobNetCode : MonoBehaviour
         else
         {
             // Hidden names are moved 1000 units below the field instead of being disabled.
-            float hideYPos = 1000f * -1;
+            float hideYPos = -1000f;
             Vector3 vec = nameDisplay.position;
             vec.y = hideYPos;
             nameDisplay.position = vec;

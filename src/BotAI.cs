@@ -152,7 +152,7 @@ public class BotAI : MonoBehaviour {
 		}
 		
 		myTeam = eTeamID.teamB;
-		goalPosition = new Vector3(25*-1, 0, 0);
+		goalPosition = new Vector3(-25, 0, 0);
 		SkinnedMeshRenderer meshRenderer = (SkinnedMeshRenderer) GetComponentInChildren(typeof(SkinnedMeshRenderer));
 		meshRenderer.material = blobTeamBMat;
 		
@@ -241,13 +241,13 @@ public class BotAI : MonoBehaviour {
 			//Change bot positions to an "active defense" when enemy is far away from own goal
 			if(iAmNearestToBall) {
 				moveDir=distanceToBall;
-			} else if((goalPosition*-1-Global.football.position).sqrMagnitude < defenseSqrRadius) {
-				// Own goal is goalPosition*-1. With goalClosenessDef 0.4 the spot lies 40% of the
+			} else if((-goalPosition-Global.football.position).sqrMagnitude < defenseSqrRadius) {
+				// Own goal is -goalPosition. With goalClosenessDef 0.4 the spot lies 40% of the
 				// way from own goal to the ball, before individualOffset and per-bot scaling.
-				moveDir=goalPosition*-1 + ((Global.football.position-goalPosition*-1)*goalClosenessDef)+individualOffset - transform.position;
+				moveDir=-goalPosition + ((Global.football.position+goalPosition)*goalClosenessDef)+individualOffset - transform.position;
 				moveDir.y=0;
 			} else {
-				moveDir=goalPosition*-1 + ((Global.football.position-goalPosition*-1)*goalClosenessOff)+individualOffset - transform.position;
+				moveDir=-goalPosition + ((Global.football.position+goalPosition)*goalClosenessOff)+individualOffset - transform.position;
 				moveDir.y=0;
 			}
 		} else {
@@ -283,7 +283,7 @@ public class BotAI : MonoBehaviour {
 			if(distanceToGoal.sqrMagnitude < shootOnGoalSqrDistance)
 					kickDir = distanceToGoal.normalized+Vector3.up*upDegree;
 			else
-					kickDir = distanceToGoal.normalized+Vector3.forward*RandomInt.Range(randomOffset*-1, randomOffset)+Vector3.up*upDegree;
+					kickDir = distanceToGoal.normalized+Vector3.forward*RandomInt.Range(-randomOffset, randomOffset)+Vector3.up*upDegree;
 			float curForce = curShootForce+dribbleForce;
 			if(footballScript) {
 				footballScript.StartCoroutine (footballScript.BotKickBall(kickDir.normalized, curForce, transform, isTeamA));
@@ -350,7 +350,7 @@ public class BotAI : MonoBehaviour {
 			transform.position = new Vector3(transform.position.x, autoCenter = autoCenter, transform.position.z);
 		}		
 		
-		controller.Move(Vector3.up*curGravity*-1*dTime);
+		controller.Move(Vector3.up*-curGravity*dTime);
 	}
 	
 	public void run(Vector3 distanceToBall, bool validShot) {
@@ -392,7 +392,7 @@ public class BotAI : MonoBehaviour {
 				transform.position = new Vector3(transform.position.x, autoCenter = autoCenter, transform.position.z);
 			}		
 			
-			controller.Move((transform.forward*curSpeed+Vector3.up*curGravity*-1)*dTime);
+			controller.Move((transform.forward*curSpeed+Vector3.up*-curGravity)*dTime);
 		}
 		
 	}
@@ -437,7 +437,7 @@ public class BotAI : MonoBehaviour {
 			if(distanceToGoal.sqrMagnitude < shootOnGoalSqrDistance)
 					shootDir = dirToGoal.normalized+Vector3.up*upDegree;
 			else
-					shootDir = dirToGoal.normalized+(Vector3.forward*RandomInt.Range(10f*-1, 10f)).normalized+Vector3.up*upDegree;
+					shootDir = dirToGoal.normalized+(Vector3.forward*RandomInt.Range(-10f, 10f)).normalized+Vector3.up*upDegree;
 			if(footballScript) {
 				footballScript.StartCoroutine (footballScript.BotKickBall(shootDir.normalized, headerForce, transform, isTeamA));
 			}

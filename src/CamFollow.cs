@@ -33,6 +33,6 @@ public class CamFollow : MonoBehaviour
 
 	private Vector3 TargetView()
 	{
-		return target.position + new Vector3(0, height, distance * -1);
+		return target.position + new Vector3(0, height, -distance);
 	}
 }

@@ -31,7 +31,7 @@ public class Crowd : MonoBehaviour
             return;
         float ballDistToCenter = Global.football.position.x;
         if (ballDistToCenter < 0)
-            ballDistToCenter *= 1 * -1;
+            ballDistToCenter *= -1;
         if (ballDistToCenter < halfFieldWidth)
             audio.volume = ballDistToCenter / halfFieldWidth * (crowdMaxVolume - crowdMinVolume) + crowdMinVolume;
         else
@@ -55,19 +55,19 @@ public class Crowd : MonoBehaviour
             spawnPos.y = height;
             if (spawnBranch == 1) // spawn at field back
             {
-                spawnPos.x = RandomInt.Range(25f * -1, 25f);
+                spawnPos.x = RandomInt.Range(-25f, 25f);
                 spawnPos.z = 22 + height;
             }
             else if (spawnBranch == 2) // spawn at left field side
             {
                 // Higher flashes are placed further out, one unit per unit of height.
-                spawnPos.x = 31 * -1 - height;
-                spawnPos.z = RandomInt.Range(20f * -1, 20f);
+                spawnPos.x = -31 - height;
+                spawnPos.z = RandomInt.Range(-20f, 20f);
             }
             else // spawn at right field side
             {
                 spawnPos.x = 31 + height;
-                spawnPos.z = RandomInt.Range(20f * -1, 20f);
+                spawnPos.z = RandomInt.Range(-20f, 20f);
             }
             // The random wait is 0.5 to 1.5 times the interval, a faster rate during the goal
             // window.

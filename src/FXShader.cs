@@ -163,7 +163,7 @@ public class FXShader : MonoBehaviour
 			}
 			else
 			{
-				v = 4f * -1 * t + 3f;
+				v = -4f * t + 3f;
 			}
 		}
 		else if (waveForm == WaveForm.square)
@@ -174,7 +174,7 @@ public class FXShader : MonoBehaviour
 			}
 			else
 			{
-				v = 1f * -1;
+				v = -1f;
 			}
 		}
 		else if (waveForm == WaveForm.sawtooth)

@@ -13,7 +13,7 @@ public class GameMenu : MonoBehaviour
     private     int         levelPrefix                 = 1;
 
     private     float       timeoutHostList             = 0.0F;
-    private     float       lastHostListRequest         = -1 * 1000;
+    private     float       lastHostListRequest         = -1000;
     private     float       hostListRefreshTimeout      = 10.0F;
 
     private     ConnectionTesterStatus  natCapable       = ConnectionTesterStatus.Undetermined;

@@ -96,7 +96,7 @@ public class InGameMenu : MonoBehaviour
 		bot.isAdmin = false;
 		bot.isBot = true;
 				
-		Vector3 pos = new Vector3(RandomInt.Range(12f * -1f, 12f), 0.05f, RandomInt.Range(5f * -1f, 5f));
+		Vector3 pos = new Vector3(RandomInt.Range(-12f, 12f), 0.05f, RandomInt.Range(-5f, 5f));
 		GameObject go = (GameObject)Instantiate(botPrefab, pos, Quaternion.identity);
 		
 		go.transform.name = bot.name;
@@ -579,8 +579,8 @@ public class InGameMenu : MonoBehaviour
 		
 		// - client side handling
 		// set first spwan position in front of the team spawn points - used in ingame menu
-		Vector3 spawnPos = new Vector3(RandomInt.Range(12f * -1f, 12f), 0.05f, RandomInt.Range(5f * -1f, 5f));
-		Vector3 specPos = new Vector3(RandomInt.Range(20f * -1f, 20f), 0.05f, RandomInt.Range(20f, 22f));
+		Vector3 spawnPos = new Vector3(RandomInt.Range(-12f, 12f), 0.05f, RandomInt.Range(-5f, 5f));
+		Vector3 specPos = new Vector3(RandomInt.Range(-20f, 20f), 0.05f, RandomInt.Range(20f, 22f));
 		
 		// find player
 		int i;

@@ -167,9 +167,9 @@ public class Referee : MonoBehaviour
 			case 2: // teamA
 			case 0: // noTeam
 				Global.myPlayer.transform.position = 
-					new Vector3( distFromMiddleLine * -1,
+					new Vector3( -distFromMiddleLine,
 					 0.5f,
-					RandomInt.Range(zRandomDistOnKickoff * -1, zRandomDistOnKickoff));
+					RandomInt.Range(-zRandomDistOnKickoff, zRandomDistOnKickoff));
 					
 				var targetAngle = 90.0f;
 				var rot = Global.myPlayer.transform.rotation;
@@ -192,7 +192,7 @@ public class Referee : MonoBehaviour
 				Global.myPlayer.transform.position = 
 					new Vector3( distFromMiddleLine,
 					 0.5f,
-					RandomInt.Range(zRandomDistOnKickoff * -1, zRandomDistOnKickoff));
+					RandomInt.Range(-zRandomDistOnKickoff, zRandomDistOnKickoff));
 				
 				var targetAngle2 = 270.0f;
 				var rot2 = Global.myPlayer.transform.rotation;
@@ -333,7 +333,7 @@ public class Referee : MonoBehaviour
 			// The game only ends while the ball is near midfield, within endGameDist of the middle
 			// line.
 			bool tmpFlag = Global.football? Global.football.position.x < endGameDist 
-				&& Global.football.position.x > endGameDist * -1 : false;
+				&& Global.football.position.x > -endGameDist : false;
 			
 			// pause?
 			if((Global.timeElapsed > Global.gameDuration + additionalTime && !Global.gameOverFlag))

@@ -15,7 +15,7 @@ public class Util : MonoBehaviour
 	public static bool IsQuite( float a,  float b,  float t)
 	{
 		float c = a - b;		
-		if(c < 0) c *= 1 * -1;
+		if(c < 0) c *= -1;
 		
 		return c > t? false : true;
 	}
