@@ -192,9 +192,8 @@ public class BlobNetCode : MonoBehaviour
         {
             if (this.networkView.isMine)
                 blobControl.enabled = false;
-            Vector3 rot_vec = new Vector3(0, 180, 0);
             Quaternion rot = transform.rotation;
-            rot.eulerAngles = rot_vec;
+            rot.eulerAngles = new Vector3(0, 180, 0);
             transform.rotation = rot;
         }
         // rec start
@@ -224,10 +223,8 @@ public class BlobNetCode : MonoBehaviour
                     // none is; the next newer state is i-1.
                     if (bufferedState[i].timestamp <= interpolationBackTime || i == networkStatesCount - 1)
                     {
-                        BlobNetworkState rhs = new BlobNetworkState();
-                        rhs = bufferedState[Mathf.Max(i - 1,0)];
-                        BlobNetworkState lhs = new BlobNetworkState();
-                        lhs = bufferedState[i];
+                        BlobNetworkState rhs = bufferedState[Mathf.Max(i - 1,0)];
+                        BlobNetworkState lhs = bufferedState[i];
                         double diffStampsA2B = rhs.timestamp - lhs.timestamp;
                         float lerpTNumerator = 0.0f;
                         // Two states with nearly equal timestamps would divide by almost zero, so
@@ -423,12 +420,11 @@ public class BlobNetCode : MonoBehaviour
             {
                 float newArrowRot = 0.0f;
                 stream.Serialize(ref newArrowRot);
-                float arrowRot = newArrowRot;
-                Quaternion rot_vec = arrow.rotation;
-                Vector3 rot_vec_as_euler = rot_vec.eulerAngles;
-                rot_vec_as_euler.y = arrowRot;
-                rot_vec.eulerAngles = rot_vec_as_euler;
-                arrow.rotation = rot_vec;
+                Quaternion arrowRot = arrow.rotation;
+                Vector3 euler = arrowRot.eulerAngles;
+                euler.y = newArrowRot;
+                arrowRot.eulerAngles = euler;
+                arrow.rotation = arrowRot;
             }
             bool trailFlag = false;
             stream.Serialize(ref trailFlag);

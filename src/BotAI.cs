@@ -253,9 +253,8 @@ public class BotAI : MonoBehaviour {
 		} else {
 			//Players should stop running when game is not active
 			moveDir = Vector3.zero;
-			float autoCenter = 0.05f;
 			// While paused the bot is pinned just above the ground.
-			transform.position = new Vector3(transform.position.x, autoCenter = autoCenter, transform.position.z);
+			transform.position = new Vector3(transform.position.x, 0.05f, transform.position.z);
 			if(botState!=eBotState.idle) {
 				animation.Stop();
 				gameObject.SampleAnimation( animation[runAni].clip, 0 );
@@ -325,14 +324,13 @@ public class BotAI : MonoBehaviour {
 	public void LateUpdate() {
 		float shadowPlaneHeight = 0.066f;
 		// The shadow is kept at a fixed height so it stays on the ground during jumps.
-		shadowPlane.position = new Vector3( shadowPlane.position.x, shadowPlaneHeight=shadowPlaneHeight, shadowPlane.position.z );
+		shadowPlane.position = new Vector3( shadowPlane.position.x, shadowPlaneHeight, shadowPlane.position.z );
 		
 		if( nameDisplay != null ) {
 			// The name tag is parented to the bot, so its rotation and height are reset each frame
 			// so it does not turn or bob with the bot.
 			nameDisplay.rotation = Quaternion.identity;
-			float autoCenter = 0.03f;
-			nameDisplay.position = new Vector3( nameDisplay.position.x, autoCenter=autoCenter, nameDisplay.position.z );
+			nameDisplay.position = new Vector3( nameDisplay.position.x, 0.03f, nameDisplay.position.z );
 		}
 	}
 	
@@ -346,8 +344,7 @@ public class BotAI : MonoBehaviour {
 		// frame.
 		if(transform.position.y<0) {
 			curGravity=0;
-			float autoCenter = 0.0f;
-			transform.position = new Vector3(transform.position.x, autoCenter = autoCenter, transform.position.z);
+			transform.position = new Vector3(transform.position.x, 0.0f, transform.position.z);
 		}		
 		
 		controller.Move(Vector3.up*-curGravity*dTime);
@@ -388,8 +385,7 @@ public class BotAI : MonoBehaviour {
 		
 			if(transform.position.y<0) {
 				curGravity=0;
-				float autoCenter = 0.0f;
-				transform.position = new Vector3(transform.position.x, autoCenter = autoCenter, transform.position.z);
+				transform.position = new Vector3(transform.position.x, 0.0f, transform.position.z);
 			}		
 			
 			controller.Move((transform.forward*curSpeed+Vector3.up*-curGravity)*dTime);

@@ -103,7 +103,7 @@ public class Chat : MonoBehaviour
 
 
 		//If the chat timer for the first line ever in the list runs out, make the lines shift down
-		if(chatEntryTimeouts.Count > 0 && Time.time > System.Convert.ToDouble(chatEntryTimeouts[0]))
+		if(chatEntryTimeouts.Count > 0 && Time.time > chatEntryTimeouts[0])
 		{
 			//First, remove the first chat entry and its timeout
 			chatEntries.RemoveAt(0);

@@ -37,7 +37,7 @@ public class Crowd : MonoBehaviour
         else
             audio.volume = crowdMinVolume;
         // play goal sound and trigger flash intervall for a few seconds
-        if (!(lastGoalCount == Statistic.goalsA + Statistic.goalsB))
+        if (lastGoalCount != Statistic.goalsA + Statistic.goalsB)
         {
             lastGoalCount = Statistic.goalsA + Statistic.goalsB;
             onGoalFlashTime = Time.time + flashOnGoalDur;

@@ -81,18 +81,15 @@ public class DemoBlob : MonoBehaviour {
 			// Below -1 the shadow is moved far under the field, which hides it.
 			if(transform.position.y > -1) {
 				shadowPlane.position = transform.position;
-				float autoCenter = 0.025f;
-				shadowPlane.position = new Vector3(shadowPlane.position.x, autoCenter = autoCenter, shadowPlane.position.z);
+				shadowPlane.position = new Vector3(shadowPlane.position.x, 0.025f, shadowPlane.position.z);
 			} else {
-				float autoCenter = -1000;
-				shadowPlane.position = new Vector3(shadowPlane.position.x, autoCenter = autoCenter, shadowPlane.position.z);
+				shadowPlane.position = new Vector3(shadowPlane.position.x, -1000, shadowPlane.position.z);
 			}
 		}
 		
 		if(nameDisplay!=null) {
 			nameDisplay.rotation = Quaternion.identity;
-			float autoCenter = 0.03f;
-			nameDisplay.position = new Vector3(nameDisplay.position.x, autoCenter = autoCenter, nameDisplay.position.z);
+			nameDisplay.position = new Vector3(nameDisplay.position.x, 0.03f, nameDisplay.position.z);
 		}
 	}
 }

@@ -18,7 +18,7 @@ public class DemoManager : MonoBehaviour
 	public static void StartRecordDemo(string dname)
 	{
 		// Recording never starts while a recording or playback is already running.
-		if ((Global.recordDemo) || (Global.playDemo))
+		if (Global.recordDemo || Global.playDemo)
 		{
 			return;
 		}
@@ -39,7 +39,7 @@ public class DemoManager : MonoBehaviour
 
 	public static void StopRecordDemo()
 	{
-		if (!(Global.recordDemo))
+		if (!Global.recordDemo)
 		{
 			return;
 		}
@@ -62,7 +62,7 @@ public class DemoManager : MonoBehaviour
 
 	public static bool StartPlayDemo(string dname)
 	{
-		bool res = default(bool);
+		bool res = false;
 		if (Global.playDemo)
 		{
 			return res;
@@ -91,7 +91,7 @@ public class DemoManager : MonoBehaviour
 
 	public static void StopPlayDemo()
 	{
-		if (!(Global.playDemo))
+		if (!Global.playDemo)
 		{
 			return;
 		}
@@ -101,7 +101,7 @@ public class DemoManager : MonoBehaviour
 
 	public static string ReadDemoLine()
 	{
-		string result = default(string);
+		string result = null;
 		if (Global.playDemo)
 		{
 			// At end of file playback stops itself and an empty string comes back; when not

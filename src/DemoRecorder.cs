@@ -180,16 +180,8 @@ public class DemoRecorder : MonoBehaviour
 						}
 						else
 						{
-							// Goalkeepers are placed directly, one axis at a time.
-							Vector3 pos = obj.position;
-							pos.x = (float)Convert.ToDouble(actor[1]);
-							obj.position = pos;
-							pos = obj.position;
-							pos.y = (float)Convert.ToDouble(actor[2]);
-							obj.position = pos;
-							pos = obj.position;
-							pos.z = (float)Convert.ToDouble(actor[3]);
-							obj.position = pos;
+							// Goalkeepers are placed directly.
+							obj.position = new Vector3((float)Convert.ToDouble(actor[1]), (float)Convert.ToDouble(actor[2]), (float)Convert.ToDouble(actor[3]));
 						}
 					}
 				}
@@ -207,8 +199,7 @@ public class DemoRecorder : MonoBehaviour
 	{
 		if(players != null)
 		{
-			GameObject[] newPlayers = null;
-			newPlayers = GameObject.FindGameObjectsWithTag("Player");
+			GameObject[] newPlayers = GameObject.FindGameObjectsWithTag("Player");
 			
 			for(int i = 0; i < players.Length; i++)
 			{

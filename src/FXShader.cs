@@ -54,7 +54,7 @@ public class FXShader : MonoBehaviour
 			Vector2 t = texCoords[n];
 			t.x = (t.x - 0.5f) * factor + 0.5f;
 			t.y = (t.y - 0.5f) * factor + 0.5f;
-			Vector2 res = (result[n] = t);
+			result[n] = t;
 		}
 		return result;
 	}
@@ -71,7 +71,7 @@ public class FXShader : MonoBehaviour
 			Vector2 t = texCoords[n];
 			t.x += Mathf.Sin((t.x * k + s) * 3.14159274f) * k;
 			t.y += Mathf.Sin((t.y * k + s) * 3.14159274f) * k;
-			Vector2 res = (result[n] = t);
+			result[n] = t;
 		}
 		return result;
 	}
@@ -82,18 +82,14 @@ public class FXShader : MonoBehaviour
 	public static Vector3[] vertWave(Vector3[] verts, Vector3[] normals, WaveForm wave, float @base, float amplitude, float frequency, float phase, float waveSize)
 	{
 		Vector3[] result = new Vector3[verts.Length];
-		float curr = default(float);
-		float factor = default(float);
-		Vector3 n = default(Vector3);
-		Vector3 v = default(Vector3);
 		for (int m = 0; m < result.Length; m++)
 		{
-			n = normals[m];
-			v = verts[m];
+			Vector3 n = normals[m];
+			Vector3 v = verts[m];
 			// Summing the coordinates gives every vertex its own phase, so the wave travels across
 			// the mesh.
-			curr = (v.x + v.y + v.z) * waveSize;
-			factor = Eval(wave, @base, amplitude, frequency, phase + curr);
+			float curr = (v.x + v.y + v.z) * waveSize;
+			float factor = Eval(wave, @base, amplitude, frequency, phase + curr);
 			result[m].x = v.x + factor * n.x;
 			result[m].y = v.y + factor * n.y;
 			result[m].z = v.z + factor * n.z;
@@ -108,28 +104,22 @@ public class FXShader : MonoBehaviour
 	public static Vector3 PointOnWave(Vector3 vert, Vector3 normal, WaveForm wave, float @base, float amplitude, float frequency, float phase, float waveSize)
 	{
 		Vector3 result = default(Vector3);
-		float factor = default(float);
-		Vector3 n = default(Vector3);
-		Vector3 v = default(Vector3);
-		n = normal;
-		v = vert;
-		factor = (v.x + v.y + v.z) * waveSize;
+		float factor = (vert.x + vert.y + vert.z) * waveSize;
 		factor = Eval(wave, @base, amplitude, frequency, phase + factor);
-		result.x = v.x + factor * n.x;
-		result.y = v.y + factor * n.y;
-		result.z = v.z + factor * n.z;
+		result.x = vert.x + factor * normal.x;
+		result.y = vert.y + factor * normal.y;
+		result.z = vert.z + factor * normal.z;
 		return result;
 	}
 
 	public static Color[] rgbGen(Color[] clrs, WaveForm wave, float @base, float amplitude, float frequency, float phase)
 	{
 		Color[] result = new Color[clrs.Length];
-		float factor = default(float);
 		print(clrs.Length);
 		for (int n = 0; n < result.Length; n++)
 		{
 			// The wave does not depend on n, so every colour gets the same grey and alpha.
-			factor = Eval(wave, @base, amplitude, frequency, phase);
+			float factor = Eval(wave, @base, amplitude, frequency, phase);
 			print(factor);
 			result[n].r = factor;
 			result[n].g = factor;
@@ -149,12 +139,11 @@ public class FXShader : MonoBehaviour
 		float v = 0f;
 		// After this t lies in [0, 1); for a scaled time of 2.3, t is 0.3.
 		t -= Mathf.Floor(t);
-		WaveForm waveForm = wave;
-		if (waveForm == WaveForm.sinus)
+		if (wave == WaveForm.sinus)
 		{
 			v = Mathf.Sin(t * 2 * 3.14159274f);
 		}
-		else if (waveForm == WaveForm.triangle)
+		else if (wave == WaveForm.triangle)
 		{
 			if (t < 0.5f)
 			{
@@ -166,7 +155,7 @@ public class FXShader : MonoBehaviour
 				v = -4f * t + 3f;
 			}
 		}
-		else if (waveForm == WaveForm.square)
+		else if (wave == WaveForm.square)
 		{
 			if (t < 0.5f)
 			{
@@ -177,16 +166,16 @@ public class FXShader : MonoBehaviour
 				v = -1f;
 			}
 		}
-		else if (waveForm == WaveForm.sawtooth)
+		else if (wave == WaveForm.sawtooth)
 		{
 			// Sawtooth ranges 0 to 1, unlike sine, triangle and square, which range -1 to 1.
 			v = t;
 		}
-		else if (waveForm == WaveForm.inverseSawtooth)
+		else if (wave == WaveForm.inverseSawtooth)
 		{
 			v = 1f - t;
 		}
-		else if (waveForm == WaveForm.noise)
+		else if (wave == WaveForm.noise)
 		{
 			// Noise is new each call and ignores t, so frequency and phase have no effect.
 			v = 1 - UnityEngine.Random.value * 2;
@@ -204,22 +193,17 @@ public class FXShader : MonoBehaviour
 	/// </summary>
 	public static void SetMaterialAlpha(Transform transf, float alpha)
 	{
-		Material m = null;
-		MeshRenderer rend = null;
-		rend = (MeshRenderer)transf.GetComponent(typeof(MeshRenderer));
-		if ((bool)(UnityEngine.Object)rend)
+		MeshRenderer rend = (MeshRenderer)transf.GetComponent(typeof(MeshRenderer));
+		if (rend)
 		{
 			// Renderer.material gives this renderer its own material, so shared materials are left
 			// unchanged.
-			m = rend.material;
+			Material m = rend.material;
 			if (m != null)
 			{
-				float r = alpha;
-				Color l = m.color;
-				float r2 = default(float);
-				l.a = r2 = r;
-				Color t = default(Color);
-				m.color = t = l;
+				Color c = m.color;
+				c.a = alpha;
+				m.color = c;
 			}
 		}
 		foreach (Transform child in transf)

@@ -632,7 +632,7 @@ public class InGameMenu : MonoBehaviour
 						Global.myPlayer.transform = go.transform;
 					}
 					
-					Global.myPlayer.transform.networkView.RPC("SetTeamNameAndPos", RPCMode.All, Convert.ToInt32(id), name, pos);
+					Global.myPlayer.transform.networkView.RPC("SetTeamNameAndPos", RPCMode.All, id, name, pos);
 				}
 				
 				return;
@@ -661,7 +661,7 @@ public class InGameMenu : MonoBehaviour
 					Global.myPlayer.transform = go.transform;
 				}
 				
-				Global.myPlayer.transform.networkView.RPC("SetTeamNameAndPos", RPCMode.All, Convert.ToInt32(id), name, spawnPos);
+				Global.myPlayer.transform.networkView.RPC("SetTeamNameAndPos", RPCMode.All, id, name, spawnPos);
 			}
 		}
 	}

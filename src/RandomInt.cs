@@ -30,9 +30,8 @@ public class RandomInt : MonoBehaviour
 			start = end;
 			end = temp;
 		  }
-		float x = 0.0f;
-		x = (float)rnd.NextDouble();
-		return checked((int)(((float)start) + Mathf.Floor((float)((end - start) + 1) * x)));
+		float x = (float)rnd.NextDouble();
+		return (int)(start + Mathf.Floor((end - start + 1) * x));
 	}
 	
 	
@@ -45,8 +44,7 @@ public class RandomInt : MonoBehaviour
 			start = end;
 			end = temp;
 		  }
-		float x = 0.0f;
-		x = (float)rnd.NextDouble();
+		float x = (float)rnd.NextDouble();
 		return start + (end - start) * x;
 	}
 }

@@ -314,10 +314,8 @@ public class Referee : MonoBehaviour
 			if( Statistic.goalsA > 9) tmpSpace = ":";
 			if( Statistic.goalsB < 10) tmpSpace += " ";
 			
-			string tmp = teamAString + Statistic.goalsA + tmpSpace + Statistic.goalsB  
+			hudScoreText = teamAString + Statistic.goalsA + tmpSpace + Statistic.goalsB  
 				+ teamBString + "\n\n";
-			
-			hudScoreText = tmp;	
 		}
 		  
 		// server checks

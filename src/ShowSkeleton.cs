@@ -14,7 +14,7 @@ public class ShowSkeleton : MonoBehaviour
 
 	public ShowSkeleton()
 	{
-		skeletonColor = new Color((float)1, (float)1, (float)1, (float)1);
+		skeletonColor = new Color(1, 1, 1, 1);
 		jointRadius = 0.1f;
 	}
 
@@ -24,21 +24,18 @@ public class ShowSkeleton : MonoBehaviour
 	/// </summary>
 	public virtual void LateUpdate()
 	{
-		ShowSkeleton _ShowSkeleton = this;
-		_ShowSkeleton.DrawSkeletonRecurse(transform);
+		DrawSkeletonRecurse(transform);
 	}
 
 	public virtual void OnDrawGizmos()
 	{
-		ShowSkeleton _ShowSkeleton = this;
 		Gizmos.color = Color.red;
 		Gizmos.DrawWireSphere(transform.position, jointRadius);
-		_ShowSkeleton.DrawGizmoSkeletonRecurse(transform);
+		DrawGizmoSkeletonRecurse(transform);
 	}
 
 	public virtual void DrawSkeletonRecurse(Transform p)
 	{
-		ShowSkeleton _ShowSkeleton = this;
 		// Enumerating a Transform visits only its direct children, so depth comes from the
 		// recursion below.
 		foreach (Transform child in p)
@@ -46,13 +43,12 @@ public class ShowSkeleton : MonoBehaviour
 			Debug.DrawLine(p.position, child.position, skeletonColor);
 			// Recursion depth equals hierarchy depth; each child is drawn once, linked to its
 			// own parent.
-			_ShowSkeleton.DrawSkeletonRecurse(child);
+			DrawSkeletonRecurse(child);
 		}
 	}
 
 	public virtual void DrawGizmoSkeletonRecurse(Transform p)
 	{
-		ShowSkeleton _ShowSkeleton = this;
 		foreach (Transform child in p)
 		{
 			// Colour is set per segment because the recursive call below leaves Gizmos.color
@@ -61,7 +57,7 @@ public class ShowSkeleton : MonoBehaviour
 			Gizmos.DrawLine(child.position, p.position);
 			Gizmos.color = Color.red;
 			Gizmos.DrawWireSphere(child.position, jointRadius);
-			_ShowSkeleton.DrawGizmoSkeletonRecurse(child);
+			DrawGizmoSkeletonRecurse(child);
 		}
 	}
 }

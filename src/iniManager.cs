@@ -7,8 +7,7 @@ public class iniManager : MonoBehaviour
 	
 	public static void LoadIni()
 	{
-		INIFile INI = null;		
-		INI = new INIFile(Application.dataPath + configFile);
+		INIFile INI = new INIFile(Application.dataPath + configFile);
 		
 		// Each current value is passed as the default, so a missing key leaves that setting
 		// unchanged.
@@ -53,10 +52,9 @@ public class iniManager : MonoBehaviour
 	
 	public static void SaveIni()
 	{
-		INIFile INI = null;		
 		// A fresh INIFile is filled and saved, so keys not written here are dropped from
 		// config.ini.
-		INI = new INIFile();		
+		INIFile INI = new INIFile();		
 		
 		INI.WriteValue("Global", "fpsMax", Application.targetFrameRate);
 		INI.WriteValue("Global", "playerName", Global.playerName);

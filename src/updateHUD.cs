@@ -33,7 +33,7 @@ public class updateHUD : MonoBehaviour
 
     public void Update()
     {
-        if (!(fitnessValue == Global.playerFitness))
+        if (fitnessValue != Global.playerFitness)
         {
             fitnessValue = Global.playerFitness;
             SetPercent(fitnessBar, fitnessValue);
@@ -62,8 +62,7 @@ public class updateHUD : MonoBehaviour
         if (percent < 0)
             percent = 0;
         // 0 to 100 maps to 0 to 200 pixels; e.g. 50 gives 100. Values above 100 are not clamped.
-        int newSizeSqr = (int)(200 * percent * 0.01f);
-        int newSize = newSizeSqr;
+        int newSize = (int)(200 * percent * 0.01f);
         Rect rect = gui.pixelInset;
         rect.height = newSize;
         gui.pixelInset = rect;
