@@ -85,7 +85,10 @@ public class RulesTests
 		Play.Seconds(1);
 		Assert.NotEqual(before[0], bots[0].transform.position);
 		Global.football = null;
-		Assert.DoesNotContain("Exception", Play.Logged(() => Play.Frames(2)));
+		Vector3[] moved = bots.Select(b => b.transform.position).ToArray();
+		foreach (BotAI bot in bots)
+			bot.Update();
+		Assert.Equal(moved.Select(p => new Vector3(p.x, 0.05f, p.z)), bots.Select(b => b.transform.position));
 	}
 
 	[Fact]
