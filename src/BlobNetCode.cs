@@ -49,7 +49,7 @@ public class BlobNetCode : MonoBehaviour
     /// Seconds between average speed checks on the server.
     /// </summary>
     private float speedHackCheckIntervall = 20;
-    private float nextSpeedHackCeckTime = 0.0f;
+    private float nextSpeedHackCheckTime = 0.0f;
     /// <summary>
     /// Average speed, in units per second, above which a player is logged as suspicious.
     /// </summary>
@@ -81,7 +81,7 @@ public class BlobNetCode : MonoBehaviour
         charCon = GetComponent(typeof (CharacterController)) as CharacterController;
         trail = GetComponentInChildren(typeof (TrailRenderer)) as TrailRenderer;
         SkinnedMeshRenderer mesh = GetComponentInChildren(typeof (SkinnedMeshRenderer)) as SkinnedMeshRenderer;
-        // The prefab's own materials count as team A, so they can be restored when team 2 is set.
+        // The prefab's own materials count as team A, so they can be restored when team A is set.
         blobTeamAMat = mesh.material;
         trailTeamAMat = trail.renderer.material;
         arrow = transform.Find("shadowPlane");
@@ -104,16 +104,16 @@ public class BlobNetCode : MonoBehaviour
         else
         {
             blobControl.enabled = false;
-            GameObject gameObject = new GameObject();
-            gameObject.name = "collider";
-            colliderAsChildCollider = gameObject.AddComponent(typeof (CapsuleCollider)) as CapsuleCollider;
+            GameObject colliderObject = new GameObject();
+            colliderObject.name = "collider";
+            colliderAsChildCollider = colliderObject.AddComponent(typeof (CapsuleCollider)) as CapsuleCollider;
             // The child collider copies the controller's shape so remote figures still collide
             // with the ball after the controller is destroyed.
             colliderAsChildCollider.radius = charCon.radius;
             colliderAsChildCollider.height = charCon.height;
             colliderAsChildCollider.center = charCon.center;
-            gameObject.transform.parent = transform;
-            colliderAsChild = gameObject.transform;
+            colliderObject.transform.parent = transform;
+            colliderAsChild = colliderObject.transform;
             // remove blob collider in favor of the child collider
             Destroy(charCon);
         }
@@ -172,16 +172,16 @@ public class BlobNetCode : MonoBehaviour
             }
         }
         SkinnedMeshRenderer mesh = GetComponentInChildren(typeof (SkinnedMeshRenderer)) as SkinnedMeshRenderer;
-        // Team 3 takes the B materials, team 2 the A ones; any other value disables control and
+        // Team B takes the B materials, team A the A ones; any other value disables control and
         // turns the figure 180 degrees.
-        if (team == 3)
+        if (team == (int)eTeamID.teamB)
         {
             mesh.material = blobTeamBMat;
             trail.renderer.material = trailTeamBMat;
             if (this.networkView.isMine)
                 blobControl.enabled = true;
         }
-        else if (team == 2)
+        else if (team == (int)eTeamID.teamA)
         {
             mesh.material = blobTeamAMat;
             trail.renderer.material = trailTeamAMat;
@@ -226,13 +226,13 @@ public class BlobNetCode : MonoBehaviour
                         BlobNetworkState rhs = bufferedState[Mathf.Max(i - 1,0)];
                         BlobNetworkState lhs = bufferedState[i];
                         double diffStampsA2B = rhs.timestamp - lhs.timestamp;
-                        float lerpTNumerator = 0.0f;
+                        float lerpT = 0.0f;
                         // Two states with nearly equal timestamps would divide by almost zero, so
                         // the factor stays 0 and lhs is used.
                         if (diffStampsA2B > 0.0001f)
-                            lerpTNumerator = (float)((interpolationBackTime - lhs.timestamp) / diffStampsA2B);
-                        Vector3 posLerp = Vector3.Lerp(lhs.pos, rhs.pos, lerpTNumerator);
-                        Quaternion rotLerp = Quaternion.Slerp(lhs.rot, rhs.rot, lerpTNumerator);
+                            lerpT = (float)((interpolationBackTime - lhs.timestamp) / diffStampsA2B);
+                        Vector3 posLerp = Vector3.Lerp(lhs.pos, rhs.pos, lerpT);
+                        Quaternion rotLerp = Quaternion.Slerp(lhs.rot, rhs.rot, lerpT);
                         transform.position = posLerp;
                         transform.rotation = rotLerp;
                         break;
@@ -317,14 +317,14 @@ public class BlobNetCode : MonoBehaviour
                 {
                     runDistance += posDelta;
                     runTime += Time.deltaTime;
-                    if (runTime > nextSpeedHackCeckTime)
+                    if (runTime > nextSpeedHackCheckTime)
                     {
                         // Average since the first move, not just over the last interval; e.g. 200
                         // units over 20 seconds gives 10, above 9.5.
                         float curSpeed = runDistance / runTime;
                         if (curSpeed > maxAvgSpeed)
                             Debug.Log("### HIGH AVG. SPEED ### playername: " + transform.name + " - avgspeed: " + curSpeed);
-                        nextSpeedHackCeckTime = runTime + speedHackCheckIntervall;
+                        nextSpeedHackCheckTime = runTime + speedHackCheckIntervall;
                     }
                 }
                 lastFramePos = curPos;

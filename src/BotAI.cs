@@ -41,7 +41,7 @@ public class BotAI : MonoBehaviour {
 	
 	//jump variables
 	private float curJumpDist=0;
-	private float gravityVelocity=0;
+	private float jumpProgress=0;
 	private float gravity=9.81f;
 	
 	//sprint and fitness
@@ -404,12 +404,12 @@ public class BotAI : MonoBehaviour {
 		float dTimeJump = Time.deltaTime*jumpSpeed;
 		float dTimeRun = Time.deltaTime*speed*relativeJumpSpeed;
 				
-		gravityVelocity+=dTimeJump;
-		if(gravityVelocity>1) gravityVelocity=1;
+		jumpProgress+=dTimeJump;
+		if(jumpProgress>1) jumpProgress=1;
 		
 		// Progress 0..1 maps to table indices 0..180, so the height rises to jumpHeight and falls
 		// back to 0. The table needs at least 181 entries.
-		float jumpDist=FastSinTable.sinTable[(int)(gravityVelocity*180)]*jumpHeight;
+		float jumpDist=FastSinTable.sinTable[(int)(jumpProgress*180)]*jumpHeight;
 		
 		// The controller moves by the change in height since the last frame, not by the absolute
 		// height.
@@ -417,9 +417,9 @@ public class BotAI : MonoBehaviour {
 		curJumpDist=jumpDist;
 	
 		// The jump ends only once the arc has finished and the height is back near the ground.
-		if(curJumpDist<0.1 && gravityVelocity==1) {
+		if(curJumpDist<0.1 && jumpProgress==1) {
 			botState=eBotState.undefined;
-			gravityVelocity=0;
+			jumpProgress=0;
 			curJumpDist=0;
 		}
 		
@@ -441,8 +441,8 @@ public class BotAI : MonoBehaviour {
 		}
 	}
 	
-	public void dribble(Vector3 dirToGoal) {
-		Vector3 shootDir = dirToGoal.normalized;
+	public void dribble(Vector3 dirToBall) {
+		Vector3 shootDir = dirToBall.normalized;
 		float curForce = dribbleForce;
 		if(iAmNearestToBall && playerNearBall!=null) {
 			curForce=curForce*sprintMultiplier;

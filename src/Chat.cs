@@ -235,7 +235,7 @@ public class Chat : MonoBehaviour
 					commandValue = commandValue.Remove(Global.maxStringLen);
 
 				//Check for a duplicate name, if we find one disallow it
-				bool isDuplicate = true;
+				bool isUnique = true;
 				cPlayer curPlayer = null;
 
 				for(int i = 0; i < Global.playersArray.length; i++)
@@ -244,14 +244,14 @@ public class Chat : MonoBehaviour
 
 					if(curPlayer.name == commandValue)
 					{
-						isDuplicate = false;
+						isUnique = false;
 						AddChatEntry(LNG.Get("CONSOLE_NOTNAME"));
 						break;
 					}
 				}
 
 				//if it's not a duplicate set the name and flag it to be changed
-				if(isDuplicate)
+				if(isUnique)
 				{
 					Global.myPlayer.name = commandValue;
 					Global.changeNameFlag = true;

@@ -13,8 +13,8 @@ public class FXShader : MonoBehaviour
 		Vector2[] result = new Vector2[texCoords.Length];
 		// pi / (180 / a) * time equals a * time in radians; for a = 90 at time 1 the angle is
 		// pi/2.
-		float cospi = Mathf.Cos(3.14159274f / (180f / anglesPerSecond) * Time.time);
-		float sinpi = Mathf.Sin(3.14159274f / (180f / anglesPerSecond) * Time.time);
+		float cospi = Mathf.Cos(Mathf.PI / (180f / anglesPerSecond) * Time.time);
+		float sinpi = Mathf.Sin(Mathf.PI / (180f / anglesPerSecond) * Time.time);
 		for (int n = 0; n < result.Length; n++)
 		{
 			Vector2 t = texCoords[n];
@@ -69,8 +69,8 @@ public class FXShader : MonoBehaviour
 		for (int n = 0; n < result.Length; n++)
 		{
 			Vector2 t = texCoords[n];
-			t.x += Mathf.Sin((t.x * k + s) * 3.14159274f) * k;
-			t.y += Mathf.Sin((t.y * k + s) * 3.14159274f) * k;
+			t.x += Mathf.Sin((t.x * k + s) * Mathf.PI) * k;
+			t.y += Mathf.Sin((t.y * k + s) * Mathf.PI) * k;
 			result[n] = t;
 		}
 		return result;
@@ -141,7 +141,7 @@ public class FXShader : MonoBehaviour
 		t -= Mathf.Floor(t);
 		if (wave == WaveForm.sinus)
 		{
-			v = Mathf.Sin(t * 2 * 3.14159274f);
+			v = Mathf.Sin(t * 2 * Mathf.PI);
 		}
 		else if (wave == WaveForm.triangle)
 		{

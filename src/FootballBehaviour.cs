@@ -276,7 +276,7 @@ public class FootballBehaviour : MonoBehaviour
     		
     		double shootTime; // the time when the kick button was pressed
 
-    		bool ballIdDistOk = true;
+    		bool ballDistOk = true;
 
     		if(info.sender == networkView.owner)
     		{
@@ -307,14 +307,14 @@ public class FootballBehaviour : MonoBehaviour
 		    				if((ballPos - (pPos + Vector3.up * 0.3f)).magnitude > distToBall){ 
 		    					
 		    					Debug.Log((ballPos - pPos).magnitude + " = ballDist to shooting player - TOO FAR - DONT SHOOT state: " + i);
-		    					ballIdDistOk = false;
+		    					ballDistOk = false;
 		    				}
 
 	    				break;
 	    			}
 	    		}
 
-	    		if(ballIdDistOk){ //if the ball is in the right range for the player
+	    		if(ballDistOk){ //if the ball is in the right range for the player
 	    			
 	    			shootingPlayer.transform.SendMessage("IgnoreBallCollision");
 		    		

@@ -470,7 +470,7 @@ public class GameMenu : MonoBehaviour
 
         if (GUILayout.Button(LNG.Get("MENU_STARTSINGLEPLAYER"), GUILayout.Width(buttonWidth)))
         {
-            Global.singePlayerFlag = true;
+            Global.singlePlayerFlag = true;
 
             if (Global.playerName.Length < 2)
                 Global.playerName += " the Great";

@@ -72,7 +72,7 @@ public class Global : MonoBehaviour
 
 	public static int yellowCount = 2;
 
-	public static bool singePlayerFlag = false;
+	public static bool singlePlayerFlag = false;
 
 	public static bool tutorial = true;
 

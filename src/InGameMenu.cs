@@ -70,9 +70,9 @@ public class InGameMenu : MonoBehaviour
 		{
 			Network.Instantiate(footballPrefab, new Vector3(0,1,0), Quaternion.identity, 0);
 			
-			if( Global.singePlayerFlag )
+			if( Global.singlePlayerFlag )
 			{
-				Global.singePlayerFlag = false;
+				Global.singlePlayerFlag = false;
 
 				if( Global.tutorial )
 					Instantiate( TutorialSpammerPrefab );
@@ -613,14 +613,14 @@ public class InGameMenu : MonoBehaviour
 					
 					if( firstTimeConnecting )
 					{
-						if( id == 2 || id == 3 )
+						if( id == (int)eTeamID.teamA || id == (int)eTeamID.teamB )
 							pos = spawnPos;
 						else
 							pos = specPos;
 					}
 					else
 					{
-						if( id == 2 || id == 3 )
+						if( id == (int)eTeamID.teamA || id == (int)eTeamID.teamB )
 							pos = Global.myPlayer.transform.position;
 						else
 							pos = specPos;
@@ -652,7 +652,7 @@ public class InGameMenu : MonoBehaviour
 		{
 			Global.myPlayer.name = name;
 			Global.myPlayer.team = (eTeamID)id;
-			if( id == 2 || id == 3 )
+			if( id == (int)eTeamID.teamA || id == (int)eTeamID.teamB )
 			{
 				// only spawn if not already done ... player is (!!) me
 				if( Global.myPlayer.transform == null )

@@ -105,13 +105,13 @@ public class NPC : MonoBehaviour
     {
         Quaternion rotation = new Quaternion();        
         Vector3 position = new Vector3();
-        int ani1 = 0;
-        int ani2 = 0;
+        int ani = 0;
+        int healthValue = 0;
             
         if(stream.isWriting)
         {
-            ani2 = health;
-            stream.Serialize(ref ani2);
+            healthValue = health;
+            stream.Serialize(ref healthValue);
             
             rotation = transform.rotation;
             stream.Serialize(ref rotation);            
@@ -119,11 +119,11 @@ public class NPC : MonoBehaviour
             position = transform.position;
             stream.Serialize(ref position);
             
-            ani1 = curAni;
-            stream.Serialize(ref ani1);
+            ani = curAni;
+            stream.Serialize(ref ani);
         } else{
-            stream.Serialize(ref ani2);
-            health = ani2;
+            stream.Serialize(ref healthValue);
+            health = healthValue;
             
             stream.Serialize(ref rotation);
             transform.rotation = rotation;
@@ -140,8 +140,8 @@ public class NPC : MonoBehaviour
             
             interpTime = 0.0f;    
             
-            stream.Serialize(ref ani1);
-            curAni = ani1;
+            stream.Serialize(ref ani);
+            curAni = ani;
         }
     }
 }

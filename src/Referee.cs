@@ -162,10 +162,10 @@ public class Referee : MonoBehaviour
 		{
 			switch(who)
 			{
-			// Players of the conceding side, or everyone after a restart, are placed back; the
-			// scoring side keeps its positions.
-			case 2: // teamA
-			case 0: // noTeam
+			// Players of the side that scored, or everyone after a restart, are placed back; the
+			// other side keeps its positions.
+			case (int)eTeamID.teamA:
+			case (int)eTeamID.noTeam:
 				Global.myPlayer.transform.position = 
 					new Vector3( -distFromMiddleLine,
 					 0.5f,
@@ -187,8 +187,8 @@ public class Referee : MonoBehaviour
 		{
 			switch(who)
 			{
-			case 3: // teamB
-			case 0: // noTeam
+			case (int)eTeamID.teamB:
+			case (int)eTeamID.noTeam:
 				Global.myPlayer.transform.position = 
 					new Vector3( distFromMiddleLine,
 					 0.5f,
@@ -330,13 +330,13 @@ public class Referee : MonoBehaviour
 			
 			// The game only ends while the ball is near midfield, within endGameDist of the middle
 			// line.
-			bool tmpFlag = Global.football? Global.football.position.x < endGameDist 
+			bool ballNearMidfield = Global.football? Global.football.position.x < endGameDist 
 				&& Global.football.position.x > -endGameDist : false;
 			
 			// pause?
 			if((Global.timeElapsed > Global.gameDuration + additionalTime && !Global.gameOverFlag))
 			{
-				if(tmpFlag)
+				if(ballNearMidfield)
 				{
 					GameOver();
 					networkView.RPC("GameOver", RPCMode.Others);

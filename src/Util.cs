@@ -30,20 +30,20 @@ public class Util : MonoBehaviour
 		if(diff < 1 && diff > -1) return false;
 			
 		float angleNow = target.eulerAngles.y;
-		float valHelp = target.eulerAngles.y - wannabeAngle;
-		float valHelp2 = deltaAngle * Time.deltaTime;
+		float angleDiff = target.eulerAngles.y - wannabeAngle;
+		float step = deltaAngle * Time.deltaTime;
 		bool rotateLeft = true;
 		
 		// Picks the shorter way round, e.g. current 350 and wanted 10 gives -340, which turns left
 		// through 360.
-		if( ( -360 < valHelp && valHelp < -180 ) || (0 <= valHelp && valHelp <= 180) )
+		if( ( -360 < angleDiff && angleDiff < -180 ) || (0 <= angleDiff && angleDiff <= 180) )
 			rotateLeft = false;				
 		
-		if(valHelp < 0) valHelp *= -1;
+		if(angleDiff < 0) angleDiff *= -1;
 		// Clamps the step so the yaw stops on the target instead of overshooting it.
-		if(valHelp < valHelp2) valHelp2 = valHelp;
+		if(angleDiff < step) step = angleDiff;
 		
-		if(rotateLeft) angleNow += valHelp2; else angleNow -= valHelp2;
+		if(rotateLeft) angleNow += step; else angleNow -= step;
 		
 		// Keeps the yaw in the 0..360 range after the step.
 		if(angleNow >= 360) angleNow -= 360; else 

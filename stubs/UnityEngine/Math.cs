@@ -219,6 +219,7 @@ namespace UnityEngine
 
 	public static class Mathf
 	{
+		public const float PI = 3.14159274f;
 		public const float Rad2Deg = 57.29578f;
 
 		public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
